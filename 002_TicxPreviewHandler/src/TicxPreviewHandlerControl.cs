@@ -50,7 +50,8 @@ namespace TicxPreviewHandler
                             try
                             {
                                 foundImage = true;
-                                createImage = new Bitmap(entry.Open());
+                                // Copied so the picture is decoded now and outlives the archive's stream.
+                                createImage = new Bitmap(new Bitmap(entry.Open()));
                             }
                             catch
                             {
