@@ -1,6 +1,6 @@
 namespace TicketPrinter
 {
-    public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : System.Windows.Window
     {
         /// <summary>
         /// Dragging and edge hovering are only handled while the expander is open, because the

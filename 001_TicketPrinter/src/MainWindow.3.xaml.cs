@@ -47,8 +47,8 @@ namespace TicketPrinter
                         break;
                     case "qr code":
                         currentlySelectedElement.imageFile = "QR";
-                        QRCodeGenerator _qrCode = new QRCodeGenerator();
-                        QRCodeGenerator.QRCode qr = _qrCode.CreateQrCode(currentlySelectedElement.textString, QRCodeGenerator.ECCLevel.Q, false);
+                        QRCoder.QRCodeGenerator _qrCode = new QRCoder.QRCodeGenerator();
+                        QRCoder.QRCode qr = new QRCoder.QRCode(_qrCode.CreateQrCode(currentlySelectedElement.textString, QRCoder.QRCodeGenerator.ECCLevel.Q, false));
                         // The image is fitted to the element's current width and height on a white
                         // background. rawimage keeps the unfitted graphic for the preview. Both
                         // come from GetGraphic with the same argument, so they show the same code.
@@ -258,14 +258,14 @@ namespace TicketPrinter
         private void MenuItemSnapToElement_Checked(object sender, RoutedEventArgs e)
         {
             settings.snapToElement = menu_snaptoelement.IsChecked;
-            settings.save(setingsFileLocation);
+            settings.save(settingsLocation);
 
         }
 
         private void MenuItemSnapToElement_Unchecked(object sender, RoutedEventArgs e)
         {
             settings.snapToElement = menu_snaptoelement.IsChecked;
-            settings.save(setingsFileLocation);
+            settings.save(settingsLocation);
         }
 
         /// <summary>
@@ -274,14 +274,14 @@ namespace TicketPrinter
         private void MenuItemSnapToGrid_Unchecked(object sender, RoutedEventArgs e)
         {
             settings.snapToGrid = menu_snaptogrid.IsChecked;
-            settings.save(setingsFileLocation);
+            settings.save(settingsLocation);
 
         }
 
         private void MenuItemSnapToGrid_Checked(object sender, RoutedEventArgs e)
         {
             settings.snapToGrid = menu_snaptogrid.IsChecked;
-            settings.save(setingsFileLocation);
+            settings.save(settingsLocation);
 
         }
 
@@ -372,8 +372,16 @@ namespace TicketPrinter
 
         }
 
-        private void checkallboarders(bool ischecked)
+        /// <summary>
+        /// Sets the four border check boxes to the same state; their handlers then add or remove
+        /// each side, and each handler's own call here changes nothing more.
+        /// </summary>
+        private void checkallboarders(bool set)
         {
+            checkBoxBoarderTop.IsChecked = set;
+            checkBoxBoarderBottom.IsChecked = set;
+            checkBoxBoarderLeft.IsChecked = set;
+            checkBoxBoarderRigt.IsChecked = set;
         }
 
 

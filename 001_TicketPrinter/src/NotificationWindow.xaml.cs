@@ -14,6 +14,8 @@ namespace TicketPrinter
         public NotificationWindow(string header, string notification)
         {
             InitializeComponent();
+            headertext.Text = header;
+            contenttext.Text = notification;
 
             // Deferred so it runs after the caller has shown the window. Before that,
             // PresentationSource.FromVisual gives null and ActualWidth/ActualHeight are 0.

@@ -272,10 +272,10 @@ namespace TicketPrinter
                 // "QR" is stored in place of a file name to mark the image as generated from the
                 // element's text rather than loaded from disk.
                 currentlySelectedElement.imageFile = "QR";
-                QRCodeGenerator qrGen = new QRCodeGenerator();
+                QRCoder.QRCodeGenerator qrGen = new QRCoder.QRCodeGenerator();
                 // Error correction level Q lets the code still be read with roughly a quarter of
                 // it damaged or covered. That helps on printed tickets.
-                QRCodeGenerator.QRCode qrCode = qrGen.CreateQrCode(currentlySelectedElement.textString, QRCodeGenerator.ECCLevel.Q, false);
+                QRCoder.QRCode qrCode = new QRCoder.QRCode(qrGen.CreateQrCode(currentlySelectedElement.textString, QRCoder.QRCodeGenerator.ECCLevel.Q, false));
 
                 // GetGraphic(20) draws 20 pixels per module. The code is padded with white rather
                 // than transparent so the code keeps a light background behind it.
@@ -312,9 +312,10 @@ namespace TicketPrinter
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Notifications are closed and temp files removed before shutdown. Environment.Exit
-            // then ends the process even if other threads are still running.
-            growlNotifications.Close();
+            // The notification last shown, if any, is closed and temp files removed before
+            // shutdown. Environment.Exit then ends the process even if other threads are still
+            // running.
+            growlNotifications?.Close();
             this.clearTempFiles(tempLocation);
             Application.Current.Shutdown();
             Environment.Exit(0);
@@ -329,7 +330,7 @@ namespace TicketPrinter
                 // The ticket is optimised at scale 1.0 once, before the page loop, and every cell
                 // is drawn from this copy.
                 optimizedticket = TicketGenerator.optimizeTicket(ticket.height, ticket.width, ticket.elements, 1.0);
-                string action = printDialog.action;
+                printAction action = printDialog.action;
                 ticketsPrinted = 0;
                 ticketsPerPage = 0;
                 selectedprintlayout = printDialog.selectedPageLayout;

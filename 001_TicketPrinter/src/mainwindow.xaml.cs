@@ -229,9 +229,9 @@ namespace TicketPrinter
         /// wins. The bounds are strict, so an edge exactly snapDistance away does not snap.
         /// snapSize is always returned as (-1, -1).
         /// </summary>
-        private MainWindow.snapResult snapTest(TicketElement element, double x, double y, int snapDistance)
+        private snapResult snapTest(TicketElement element, double x, double y, int snapDistance)
         {
-            MainWindow.snapResult result = new MainWindow.snapResult();
+            snapResult result = new snapResult();
             System.Windows.Point snapToPoint = new System.Windows.Point(-1.0, -1.0);
             System.Windows.Point snapSize = new System.Windows.Point(-1.0, -1.0);
             if ((bool)menu_snaptogrid.IsChecked)
@@ -355,9 +355,9 @@ namespace TicketPrinter
         /// example, a neighbour spanning 100 to 200 puts this element's left edge at 201. Aligned
         /// edges (left to left, right to right) get no gap.
         /// </summary>
-        private MainWindow.snapResult elementsnapTest(TicketElement element, double x, double y)
+        private snapResult elementsnapTest(TicketElement element, double x, double y)
         {
-            MainWindow.snapResult result = new MainWindow.snapResult();
+            snapResult result = new snapResult();
             System.Windows.Point snapToPoint = new System.Windows.Point(-1.0, -1.0);
             int snapDistance = 20;
             foreach (TicketElement element1 in this.ticket.elements)
