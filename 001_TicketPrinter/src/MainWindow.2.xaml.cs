@@ -75,7 +75,7 @@ namespace TicketPrinter
                     // SelectedColor is read as .Value, so this handler assumes the picker always
                     // holds a colour.
                     currentlySelectedElement.gradientColor1 = System.Drawing.Color.FromArgb(primaryGradient1.SelectedColor.Value.A, primaryGradient1.SelectedColor.Value.R, primaryGradient1.SelectedColor.Value.G, primaryGradient1.SelectedColor.Value.B);
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -87,7 +87,7 @@ namespace TicketPrinter
                 if (currentlySelectedElement.gradientColor2 != System.Drawing.Color.FromArgb(primaryGradient2.SelectedColor.Value.A, primaryGradient2.SelectedColor.Value.R, primaryGradient2.SelectedColor.Value.G, primaryGradient2.SelectedColor.Value.B))
                 {
                     currentlySelectedElement.gradientColor2 = System.Drawing.Color.FromArgb(primaryGradient2.SelectedColor.Value.A, primaryGradient2.SelectedColor.Value.R, primaryGradient2.SelectedColor.Value.G, primaryGradient2.SelectedColor.Value.B);
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace TicketPrinter
                 showtime = datetimepickerShowtime.Value.Value;
                 ticket = TicketGenerator.bindShowtime(ticket, showtime);
             }
-            refresh(bypassPreview: true);
+            refresh(true);
         }
 
         private void ApplyTheaterInfoMenu_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -111,7 +111,7 @@ namespace TicketPrinter
             // The theater details from the settings are bound into the ticket, and the result
             // replaces the current ticket.
             ticket = TicketGenerator.bindStandardSettings(ticket, settings);
-            refresh(bypassPreview: true);
+            refresh(true);
         }
 
         private void MenuItem_Click_5(object sender, System.Windows.RoutedEventArgs e)
@@ -207,7 +207,7 @@ namespace TicketPrinter
                 if (currentlySelectedElement.textColor != System.Drawing.Color.FromArgb(primaryGradient3.SelectedColor.Value.A, primaryGradient3.SelectedColor.Value.R, primaryGradient3.SelectedColor.Value.G, primaryGradient3.SelectedColor.Value.B))
                 {
                     currentlySelectedElement.textColor = System.Drawing.Color.FromArgb(primaryGradient3.SelectedColor.Value.A, primaryGradient3.SelectedColor.Value.R, primaryGradient3.SelectedColor.Value.G, primaryGradient3.SelectedColor.Value.B);
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -222,7 +222,7 @@ namespace TicketPrinter
             // this path adds the element without checking that the name is unique.
             TicketElement ticketElement = new TicketElement(currentlySelectedElement, "Copy of " + currentlySelectedElement.name, 0, 0);
             ticket.elements.Add(ticketElement);
-            refresh(bypassPreview: true);
+            refresh(true);
         }
 
         private void LayerCheckBox_Checked(object sender, System.Windows.RoutedEventArgs e)
@@ -231,7 +231,7 @@ namespace TicketPrinter
             // type throws.
             int item = (int)((System.Windows.Controls.CheckBox)sender).Tag;
             activeLayers.Add(item);
-            refresh(bypassPreview: true);
+            refresh(true);
         }
 
         private void LayerCheckBox_Unchecked(object sender, System.Windows.RoutedEventArgs e)
@@ -239,7 +239,7 @@ namespace TicketPrinter
             int item = (int)((System.Windows.Controls.CheckBox)sender).Tag;
             // Unchecking removes one occurrence of the layer from activeLayers before the redraw.
             activeLayers.Remove(item);
-            refresh(bypassPreview: true);
+            refresh(true);
         }
 
         private void numericLayer_LostFocus(object sender, System.Windows.RoutedEventArgs e)
@@ -250,7 +250,7 @@ namespace TicketPrinter
                 // ticket appears in the layer checkboxes.
                 currentlySelectedElement.zorder = numericLayer.Value.Value;
                 populateLayers();
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -268,7 +268,7 @@ namespace TicketPrinter
                 if (currentlySelectedElement.boarderColor != System.Drawing.Color.FromArgb(boarderColorPicker.SelectedColor.Value.A, boarderColorPicker.SelectedColor.Value.R, boarderColorPicker.SelectedColor.Value.G, boarderColorPicker.SelectedColor.Value.B))
                 {
                     currentlySelectedElement.boarderColor = System.Drawing.Color.FromArgb(boarderColorPicker.SelectedColor.Value.A, boarderColorPicker.SelectedColor.Value.R, boarderColorPicker.SelectedColor.Value.G, boarderColorPicker.SelectedColor.Value.B);
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -296,7 +296,7 @@ namespace TicketPrinter
                     currentlySelectedElement.boarderSides.Remove("top");
                     // A redraw happens only when the list actually changed. Unchecking a side that
                     // is already absent does nothing.
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -318,7 +318,7 @@ namespace TicketPrinter
                 if (!currentlySelectedElement.boarderSides.Contains("top"))
                 {
                     currentlySelectedElement.boarderSides.Add("top");
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -338,7 +338,7 @@ namespace TicketPrinter
                 if (currentlySelectedElement.boarderSides.Contains("bottom"))
                 {
                     currentlySelectedElement.boarderSides.Remove("bottom");
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -358,7 +358,7 @@ namespace TicketPrinter
                 if (!currentlySelectedElement.boarderSides.Contains("bottom"))
                 {
                     currentlySelectedElement.boarderSides.Add("bottom");
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -378,7 +378,7 @@ namespace TicketPrinter
                 if (currentlySelectedElement.boarderSides.Contains("left"))
                 {
                     currentlySelectedElement.boarderSides.Remove("left");
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -398,7 +398,7 @@ namespace TicketPrinter
                 if (!currentlySelectedElement.boarderSides.Contains("left"))
                 {
                     currentlySelectedElement.boarderSides.Add("left");
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -418,7 +418,7 @@ namespace TicketPrinter
                 if (currentlySelectedElement.boarderSides.Contains("right"))
                 {
                     currentlySelectedElement.boarderSides.Remove("right");
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -438,7 +438,7 @@ namespace TicketPrinter
                 if (!currentlySelectedElement.boarderSides.Contains("right"))
                 {
                     currentlySelectedElement.boarderSides.Add("right");
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -450,7 +450,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Italic))
             {
                 currentlySelectedElement.textStyle.Remove(System.Drawing.FontStyle.Italic);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -461,7 +461,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && !currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Italic))
             {
                 currentlySelectedElement.textStyle.Add(System.Drawing.FontStyle.Italic);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -470,7 +470,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Strikeout))
             {
                 currentlySelectedElement.textStyle.Remove(System.Drawing.FontStyle.Strikeout);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -479,7 +479,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && !currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Strikeout))
             {
                 currentlySelectedElement.textStyle.Add(System.Drawing.FontStyle.Strikeout);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -488,7 +488,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && !currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Bold))
             {
                 currentlySelectedElement.textStyle.Add(System.Drawing.FontStyle.Bold);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -497,7 +497,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Bold))
             {
                 currentlySelectedElement.textStyle.Remove(System.Drawing.FontStyle.Bold);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -506,7 +506,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Underline))
             {
                 currentlySelectedElement.textStyle.Remove(System.Drawing.FontStyle.Underline);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -515,7 +515,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && !currentlySelectedElement.textStyle.Contains(System.Drawing.FontStyle.Underline))
             {
                 currentlySelectedElement.textStyle.Add(System.Drawing.FontStyle.Underline);
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -603,7 +603,7 @@ namespace TicketPrinter
                 }
                 // The redraw runs in both branches, so the list box reflects either the new name
                 // or the restored one.
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -615,7 +615,7 @@ namespace TicketPrinter
                 // Image selection is handled after the new text is stored, so it works with the
                 // updated value.
                 HandleImageSelection();
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -626,7 +626,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && currentlySelectedElement.boarderThickness != boarderThicknessUpDown.Value.Value)
             {
                 currentlySelectedElement.boarderThickness = boarderThicknessUpDown.Value.Value;
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -637,7 +637,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && currentlySelectedElement.textFont.ToLower() != ((string)((System.Windows.Controls.ComboBoxItem)fontComboBox.SelectedItem).Content).ToLower())
             {
                 currentlySelectedElement.textFont = ((string)((System.Windows.Controls.ComboBoxItem)fontComboBox.SelectedItem).Content).ToLower();
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -648,7 +648,7 @@ namespace TicketPrinter
             if (currentlySelectedElement != null && currentlySelectedElement.textSize != numericFontSize.Value)
             {
                 currentlySelectedElement.textSize = numericFontSize.Value.Value;
-                refresh(bypassPreview: true);
+                refresh(true);
             }
         }
 
@@ -672,7 +672,7 @@ namespace TicketPrinter
                         if (currentlySelectedElement.imageHorizontalAlignment.ToLower() != "right")
                         {
                             currentlySelectedElement.imageHorizontalAlignment = "right";
-                            refresh(bypassPreview: true);
+                            refresh(true);
                         }
                     }
                     else
@@ -682,7 +682,7 @@ namespace TicketPrinter
                             return;
                         }
                         currentlySelectedElement.imageHorizontalAlignment = "center";
-                        refresh(bypassPreview: true);
+                        refresh(true);
                     }
                 }
                 else
@@ -692,7 +692,7 @@ namespace TicketPrinter
                         return;
                     }
                     currentlySelectedElement.imageHorizontalAlignment = "left";
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -715,7 +715,7 @@ namespace TicketPrinter
                         if (currentlySelectedElement.imageVerticalAlignment == null || currentlySelectedElement.imageVerticalAlignment.ToLower() != "bottom")
                         {
                             currentlySelectedElement.imageVerticalAlignment = "bottom";
-                            refresh(bypassPreview: true);
+                            refresh(true);
                         }
                     }
                     else
@@ -727,7 +727,7 @@ namespace TicketPrinter
                             return;
                         }
                         currentlySelectedElement.imageVerticalAlignment = "center";
-                        refresh(bypassPreview: true);
+                        refresh(true);
                     }
                 }
                 else
@@ -738,7 +738,7 @@ namespace TicketPrinter
                         return;
                     }
                     currentlySelectedElement.imageVerticalAlignment = "top";
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -765,7 +765,7 @@ namespace TicketPrinter
                             if (currentlySelectedElement.imageRotation != System.Drawing.RotateFlipType.Rotate270FlipNone)
                             {
                                 currentlySelectedElement.imageRotation = System.Drawing.RotateFlipType.Rotate270FlipNone;
-                                refresh(bypassPreview: true);
+                                refresh(true);
                             }
                         }
                         else
@@ -775,7 +775,7 @@ namespace TicketPrinter
                                 return;
                             }
                             currentlySelectedElement.imageRotation = System.Drawing.RotateFlipType.Rotate180FlipNone;
-                            refresh(bypassPreview: true);
+                            refresh(true);
                         }
                     }
                     else
@@ -785,7 +785,7 @@ namespace TicketPrinter
                             return;
                         }
                         currentlySelectedElement.imageRotation = System.Drawing.RotateFlipType.Rotate90FlipNone;
-                        refresh(bypassPreview: true);
+                        refresh(true);
                     }
                 }
                 else
@@ -795,7 +795,7 @@ namespace TicketPrinter
                         return;
                     }
                     currentlySelectedElement.imageRotation = System.Drawing.RotateFlipType.RotateNoneFlipNone;
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -820,7 +820,7 @@ namespace TicketPrinter
                             if (currentlySelectedElement.textRotation != System.Drawing.RotateFlipType.Rotate270FlipNone)
                             {
                                 currentlySelectedElement.textRotation = System.Drawing.RotateFlipType.Rotate270FlipNone;
-                                refresh(bypassPreview: true);
+                                refresh(true);
                             }
                         }
                         else
@@ -830,7 +830,7 @@ namespace TicketPrinter
                                 return;
                             }
                             currentlySelectedElement.textRotation = System.Drawing.RotateFlipType.Rotate180FlipNone;
-                            refresh(bypassPreview: true);
+                            refresh(true);
                         }
                     }
                     else
@@ -840,7 +840,7 @@ namespace TicketPrinter
                             return;
                         }
                         currentlySelectedElement.textRotation = System.Drawing.RotateFlipType.Rotate90FlipNone;
-                        refresh(bypassPreview: true);
+                        refresh(true);
                     }
                 }
                 else
@@ -850,7 +850,7 @@ namespace TicketPrinter
                         return;
                     }
                     currentlySelectedElement.textRotation = System.Drawing.RotateFlipType.RotateNoneFlipNone;
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }
@@ -876,7 +876,7 @@ namespace TicketPrinter
                         if (currentlySelectedElement.textVerticalAlignment.ToLower() != "bottom")
                         {
                             currentlySelectedElement.textVerticalAlignment = "bottom";
-                            refresh(bypassPreview: true);
+                            refresh(true);
                         }
                     }
                     else
@@ -886,7 +886,7 @@ namespace TicketPrinter
                             return;
                         }
                         currentlySelectedElement.textVerticalAlignment = "center";
-                        refresh(bypassPreview: true);
+                        refresh(true);
                     }
                 }
                 else
@@ -896,7 +896,7 @@ namespace TicketPrinter
                         return;
                     }
                     currentlySelectedElement.textVerticalAlignment = "top";
-                    refresh(bypassPreview: true);
+                    refresh(true);
                 }
             }
         }

@@ -131,6 +131,12 @@ namespace TicketPrinter
         /// </summary>
         private void InitializeComponent()
         {
+            Title = "Ticket Printer";
+            Width = 1250;
+            Height = 600;
+            // Tall enough for the open editor above the preview (Window_SizeChanged).
+            MinWidth = 900;
+            MinHeight = 480;
             Initialized += Window_Initialized;
             SizeChanged += Window_SizeChanged;
             Closing += Window_Closing;
@@ -143,6 +149,9 @@ namespace TicketPrinter
 
             maingrid = new Grid();
             Content = maingrid;
+            // Rows: menu, editor, then the element list, preview, layers and film panel side by
+            // side, with their buttons in the bottom row.
+            SetRowsAndColumns(maingrid, new double[] { -1, -1, 0, 32 }, new double[] { 200, 0, 170, 290 });
 
             #region Menu
 
@@ -204,20 +213,47 @@ namespace TicketPrinter
             var menuItem7 = new MenuItem();
             menuItem7.Click += MenuItem_Click_7;
 
+            // The file commands bound above; each item takes its caption from its command.
+            var newMenuItem = new MenuItem { Command = ApplicationCommands.New };
+            var openMenuItem = new MenuItem { Command = ApplicationCommands.Open };
+            var saveMenuItem = new MenuItem { Command = ApplicationCommands.Save };
+            var saveAsMenuItem = new MenuItem { Command = ApplicationCommands.SaveAs };
+
+            importbindingsMenuItem.Header = "Import Custom Bindings...";
+            menuItem2.Header = "Export as PNG...";
+            menuItem4.Header = "Print...";
+            recentlyUsedMenuItem.Header = "Recent Files";
+            menuItem5.Header = "Exit";
+            UndoMenu.Header = "Undo";
+            menuItem3.Header = "Settings...";
+            TicketDetailsMenu.Header = "Ticket Details...";
+            ApplyTheaterInfoMenu.Header = "Apply Theater Info";
+            ApplyBindingsMenu.Header = "Apply Bindings";
+            ColorSchemesMenu.Header = "Color Schemes";
+            menu_showeditor.Header = "Show Editor";
+            menu_showgrid.Header = "Show Grid";
+            menu_snaptogrid.Header = "Snap to Grid";
+            menu_snaptoelement.Header = "Snap to Elements";
+            menuItem.Header = "Check for Updates";
+            menuItem6.Header = "Donate";
+            menuItem7.Header = "Register";
+
             foreach (var item in new[] {
-                importbindingsMenuItem, menuItem2, menuItem4, recentlyUsedMenuItem, menuItem5, UndoMenu, menuItem3,
-                TicketDetailsMenu, ApplyTheaterInfoMenu, ApplyBindingsMenu, ColorSchemesMenu,
-                menu_showeditor, menu_showgrid, menu_snaptogrid, menu_snaptoelement,
-                menuItem, menuItem6, menuItem7 })
+                SubMenu("_File", newMenuItem, openMenuItem, saveMenuItem, saveAsMenuItem, importbindingsMenuItem, menuItem2, menuItem4, recentlyUsedMenuItem, menuItem5),
+                SubMenu("_Edit", UndoMenu, menuItem3, TicketDetailsMenu, ApplyTheaterInfoMenu, ApplyBindingsMenu, ColorSchemesMenu),
+                SubMenu("_View", menu_showeditor, menu_showgrid, menu_snaptogrid, menu_snaptoelement),
+                SubMenu("_Help", menuItem, menuItem6, menuItem7) })
             {
                 mainMenu.Items.Add(item);
             }
+            Place(mainMenu, 0, 0, 0, 0, 4);
             maingrid.Children.Add(mainMenu);
             #endregion
 
             #region Element properties
 
-            layouteditexpander = new Expander();
+            // Starts closed at topOffset high; the expander handlers set its height.
+            layouteditexpander = new Expander { Header = "Layout Editor", Height = topOffset };
             layouteditexpander.Collapsed += Expander_Collapsed;
             layouteditexpander.Expanded += Expander_Expanded;
 
@@ -426,6 +462,120 @@ namespace TicketPrinter
                 imageRotationComboBox, imageHorizontalAlignmentComboBox, imageVerticalAlignmentComboBox,
                 elementImagePreview, colorSchemeComboBox, buttonApply);
 
+            // Four groups side by side, each a column of captions and a column of controls: the
+            // element's place, its background and border, its text, and its picture. Controls
+            // that share a row sit at offsets within the cell.
+            SetRowsAndColumns(elementPropertiesGrid, new double[] { 27, 27, 27, 27, 27, 27, 27, 27, 27, 27, 27 }, new double[] { 85, 190, 85, 190, 75, 190, 75, 0 });
+
+            AddLabels(elementPropertiesGrid, 0, "Name", "Binding", "X (px, in)", "Y (px, in)", "Width", "Height", "Layer", "Order", "Color scheme");
+            Place(textboxName, 0, 1, 0, 132);
+            Place(buttonApply, 0, 1, 136, 50);
+            Place(bindinglistcombobox, 1, 1);
+            Place(numericXpos, 2, 1, 0, 60);
+            Place(numericXpos_Inches, 2, 1, 64, 68);
+            Place(buttonApply_Copy2, 2, 1, 136, 50);
+            Place(numericYpos, 3, 1, 0, 60);
+            Place(numericYpos_Inches, 3, 1, 64, 68);
+            Place(buttonApply_Copy3, 3, 1, 136, 50);
+            Place(numericWidth, 4, 1, 0, 60);
+            Place(numericWidth_Inches, 4, 1, 64, 68);
+            Place(buttonApply_Copy5, 4, 1, 136, 50);
+            Place(numericHeight, 5, 1, 0, 60);
+            Place(numericHeight_Inches, 5, 1, 64, 68);
+            Place(buttonApply_Copy4, 5, 1, 136, 50);
+            Place(numericLayer, 6, 1, 0, 60);
+            Place(buttonApply_Copy1, 6, 1, 64, 50);
+            Place(numericZorder, 7, 1, 0, 60);
+            Place(buttonApply_Copy6, 7, 1, 64, 50);
+            Place(colorSchemeComboBox, 8, 1);
+
+            AddLabels(elementPropertiesGrid, 2, "Color 1", "Color 2", "Direction", "Opacity", "Focus", "Scale", "Corner radius", "Border", "", "Border width", "Border color");
+            Place(primaryGradient1, 0, 3);
+            Place(primaryGradient2, 1, 3);
+            Place(gradientDirectionComboBox, 2, 3);
+            Place(gradientTransparencySlider, 3, 3);
+            Place(gradientFocusSlider, 4, 3);
+            Place(gradientScaleSlider, 5, 3);
+            Place(numericCornerRadius, 6, 3, 0, 60);
+            Place(buttonApply_Copy13, 6, 3, 64, 50);
+            Place(checkBoxBoarderTop, 7, 3, 0, 90);
+            Place(checkBoxBoarderBottom, 7, 3, 94, 90);
+            Place(checkBoxBoarderLeft, 8, 3, 0, 90);
+            Place(checkBoxBoarderRigt, 8, 3, 94, 90);
+            Place(boarderThicknessUpDown, 9, 3, 0, 60);
+            Place(boarderColorPicker, 10, 3);
+
+            AddLabels(elementPropertiesGrid, 4, "Text", "Color", "Font", "Size", "Style", "", "Rotation", "Vertical", "Horizontal", "Opacity");
+            Place(textBoxTextValue, 0, 5, 0, 132);
+            Place(buttonApply_Copy, 0, 5, 136, 50);
+            Place(primaryGradient3, 1, 5);
+            Place(fontComboBox, 2, 5);
+            Place(numericFontSize, 3, 5, 0, 60);
+            Place(checkBoxBold, 4, 5, 0, 90);
+            Place(checkBoxItalic, 4, 5, 94, 90);
+            Place(checkBoxUnderline, 5, 5, 0, 90);
+            Place(checkBoxStrikeout, 5, 5, 94, 90);
+            Place(textRotationComboBox, 6, 5);
+            Place(textVerticalAlignmentComboBox, 7, 5);
+            Place(textHorizontalAlignmentComboBox, 8, 5);
+            Place(textTransparencySlider, 9, 5);
+            Place(checkBoxWrapText, 10, 5, 0, 90);
+            Place(checkBoxIncrement, 10, 5, 94, 90);
+
+            AddLabels(elementPropertiesGrid, 6, "Picture", "Opacity", "Rotation", "Vertical", "Horizontal");
+            Place(imageSelectionComboBox, 0, 7);
+            Place(ImageTransparencySlider1, 1, 7);
+            Place(imageRotationComboBox, 2, 7);
+            Place(imageVerticalAlignmentComboBox, 3, 7);
+            Place(imageHorizontalAlignmentComboBox, 4, 7);
+            Place(elementImagePreview, 5, 6, 0, 0, 2);
+            Grid.SetRowSpan(elementImagePreview, 6);
+
+            // Apply buttons without a handler apply the box beside them by taking its focus.
+            foreach (Button button in new[] { buttonApply, buttonApply_Copy, buttonApply_Copy1, buttonApply_Copy2, buttonApply_Copy3, buttonApply_Copy4, buttonApply_Copy5, buttonApply_Copy6, buttonApply_Copy13 })
+            {
+                button.Content = "Apply";
+            }
+            checkBoxBoarderTop.Content = "Top";
+            checkBoxBoarderBottom.Content = "Bottom";
+            checkBoxBoarderLeft.Content = "Left";
+            checkBoxBoarderRigt.Content = "Right";
+            checkBoxBold.Content = "Bold";
+            checkBoxItalic.Content = "Italic";
+            checkBoxUnderline.Content = "Underline";
+            checkBoxStrikeout.Content = "Strikeout";
+            checkBoxWrapText.Content = "Wrap";
+            checkBoxIncrement.Content = "Increment";
+
+            // The values run from 0 to 1 (for the opacities 1 is opaque).
+            foreach (Slider slider in new[] { gradientTransparencySlider, gradientFocusSlider, gradientScaleSlider, textTransparencySlider, ImageTransparencySlider1 })
+            {
+                slider.Maximum = 1;
+                slider.SmallChange = 0.01;
+                slider.LargeChange = 0.1;
+            }
+
+            // The items are the captions the selection handlers read; the binding items carry the
+            // binding names in Tag.
+            foreach (string name in TicketGenerator.bindingNames)
+            {
+                bindinglistcombobox.Items.Add(new ComboBoxItem { Content = name, Tag = name });
+            }
+            AddItems(gradientDirectionComboBox, "Vertical", "Horizontal", "Forward Diagonal", "Backward Diagonal");
+            foreach (System.Drawing.FontFamily family in System.Drawing.FontFamily.Families)
+            {
+                fontComboBox.Items.Add(new ComboBoxItem { Content = family.Name });
+            }
+            AddItems(textRotationComboBox, "0", "90", "180", "270");
+            AddItems(imageRotationComboBox, "0", "90", "180", "270");
+            AddItems(textHorizontalAlignmentComboBox, "Left", "Center", "Right");
+            AddItems(imageHorizontalAlignmentComboBox, "Left", "Center", "Right");
+            AddItems(textVerticalAlignmentComboBox, "Top", "Center", "Bottom");
+            AddItems(imageVerticalAlignmentComboBox, "Top", "Center", "Bottom");
+            AddItems(imageSelectionComboBox, "None", "QR Code", "Linear Barcode", "Custom Image");
+            AddItems(colorSchemeComboBox, "None", "Primary", "Secondary");
+
+            Place(layouteditexpander, 1, 0, 0, 0, 4);
             maingrid.Children.Add(layouteditexpander);
             #endregion
 
@@ -446,6 +596,14 @@ namespace TicketPrinter
             previewgrid = new Grid();
 
             AddChildren(maingrid, ticketElementsListBox, addElementButton, deleteElementButton, copyElementButton, previewgrid);
+            addElementButton.Content = "Add";
+            deleteElementButton.Content = "Delete";
+            copyElementButton.Content = "Copy";
+            Place(ticketElementsListBox, 2, 0);
+            Place(addElementButton, 3, 0, 0, 60);
+            Place(deleteElementButton, 3, 0, 64, 60);
+            Place(copyElementButton, 3, 0, 128, 60);
+            Place(previewgrid, 2, 1);
             #endregion
 
             #region Movie search
@@ -486,6 +644,26 @@ namespace TicketPrinter
                 statusLabel, posterPreview, customBindingSelectCombobox, refreshButton,
                 releadLayoutButton, labelRegistration, previewButton);
 
+            MovieSearchButton.Content = "Search";
+            refreshButton.Content = "Refresh";
+            releadLayoutButton.Content = "Reload";
+            previewButton.Content = "Print Preview";
+            SetRowsAndColumns(movieSearchGrid, new double[] { 30, 0, 160, 30, 30, 30, 30, 30 }, new double[] { 75, 0, 70 });
+            AddLabels(movieSearchGrid, 0, "Film", "", "", "Showtime", "Custom data");
+            Place(MovieSearchTextBox, 0, 1);
+            Place(MovieSearchButton, 0, 2);
+            Place(tmdbMoviesListBox, 1, 0, 0, 0, 3);
+            Place(posterPreview, 2, 0, 0, 0, 3);
+            Place(datetimepickerShowtime, 3, 1, 0, 0, 2);
+            Place(customBindingSelectCombobox, 4, 1, 0, 0, 2);
+            Place(refreshButton, 5, 0, 0, 80, 3);
+            Place(releadLayoutButton, 5, 0, 84, 80, 3);
+            Place(previewButton, 5, 0, 168, 100, 3);
+            Place(statusLabel, 6, 0, 0, 0, 3);
+            Place(labelRegistration, 7, 0, 0, 0, 3);
+
+            Place(movieSearchGrid, 2, 3);
+            Grid.SetRowSpan(movieSearchGrid, 2);
             maingrid.Children.Add(movieSearchGrid);
             #endregion
 
@@ -515,6 +693,17 @@ namespace TicketPrinter
             scaleslider.ValueChanged += scaleslider_ValueChanged;
 
             AddChildren(maingrid, scrollview, layersListBox, deleteLayerButton, newLayerButton, scaleslider);
+            newLayerButton.Content = "New Layer";
+            deleteLayerButton.Content = "Delete Layer";
+            // The preview's zoom in percent of the visible area.
+            scaleslider.Minimum = 10;
+            scaleslider.Maximum = 400;
+            scaleslider.Value = 100;
+            Place(scrollview, 2, 1);
+            Place(scaleslider, 3, 1);
+            Place(layersListBox, 2, 2);
+            Place(newLayerButton, 3, 2, 0, 78);
+            Place(deleteLayerButton, 3, 2, 82, 80);
             #endregion
         }
 
@@ -527,6 +716,98 @@ namespace TicketPrinter
         {
             foreach (UIElement child in children)
                 panel.Children.Add(child);
+        }
+
+        /// <summary>
+        /// Gives the grid a row for each height and a column for each width: a size above 0 is in
+        /// pixels, 0 takes the space left, and below 0 fits the content.
+        /// </summary>
+        private static void SetRowsAndColumns(Grid grid, double[] heights, double[] widths)
+        {
+            foreach (double height in heights)
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridSize(height) });
+            }
+            foreach (double width in widths)
+            {
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridSize(width) });
+            }
+        }
+
+        /// <summary>
+        /// The grid length that SetRowsAndColumns makes of a size.
+        /// </summary>
+        private static GridLength GridSize(double size)
+        {
+            if (size > 0)
+            {
+                return new GridLength(size);
+            }
+            if (size == 0)
+            {
+                return new GridLength(1, GridUnitType.Star);
+            }
+            return GridLength.Auto;
+        }
+
+        /// <summary>
+        /// Puts the control in a cell of its grid, spanning columnSpan columns, with a 2-pixel
+        /// margin. A width above 0 fixes its width and sets it at the left offset in the cell, so
+        /// several controls can share a cell.
+        /// </summary>
+        private static void Place(FrameworkElement child, int row, int column, double left = 0, double width = 0, int columnSpan = 1)
+        {
+            Grid.SetRow(child, row);
+            Grid.SetColumn(child, column);
+            Grid.SetColumnSpan(child, columnSpan);
+            child.Margin = new Thickness(left + 2, 2, 2, 2);
+            if (width > 0)
+            {
+                child.Width = width;
+                child.HorizontalAlignment = HorizontalAlignment.Left;
+            }
+        }
+
+        /// <summary>
+        /// Puts each text as a caption in the grid's column, the first text in row 0; an empty
+        /// text leaves its row's cell free.
+        /// </summary>
+        private static void AddLabels(Grid grid, int column, params string[] texts)
+        {
+            for (int row = 0; row < texts.Length; row++)
+            {
+                if (texts[row].Length > 0)
+                {
+                    TextBlock label = new TextBlock { Text = texts[row], VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 4, 0) };
+                    Grid.SetRow(label, row);
+                    Grid.SetColumn(label, column);
+                    grid.Children.Add(label);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds a ComboBoxItem for each caption, in order.
+        /// </summary>
+        private static void AddItems(ComboBox box, params string[] captions)
+        {
+            foreach (string caption in captions)
+            {
+                box.Items.Add(new ComboBoxItem { Content = caption });
+            }
+        }
+
+        /// <summary>
+        /// A menu item with the header that holds the items.
+        /// </summary>
+        private static MenuItem SubMenu(string header, params MenuItem[] items)
+        {
+            MenuItem menu = new MenuItem { Header = header };
+            foreach (MenuItem item in items)
+            {
+                menu.Items.Add(item);
+            }
+            return menu;
         }
     }
 }
