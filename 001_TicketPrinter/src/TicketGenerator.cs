@@ -474,20 +474,28 @@ namespace TicketPrinter
                 }
                 string next = (long.Parse(number.Value) + step).ToString(new string('0', number.Length));
                 element.textString = element.textString.Substring(0, number.Index) + next + element.textString.Substring(number.Index + number.Length);
-
-                if (element.imageFile == "QR")
-                {
-                    QRCodeData qr = new QRCodeGenerator().CreateQrCode(element.textString, QRCodeGenerator.ECCLevel.Q, false);
-                    element.rawimage = new QRCode(qr).GetGraphic(20);
-                    element.image = FixedSize(element.rawimage, element.width, element.height, Color.White);
-                }
-                else if (element.imageFile == "BARCODE")
-                {
-                    element.rawimage = Code128Rendering.MakeBarcodeImage(element.textString, 2, true);
-                    element.image = FixedSize(element.rawimage, element.width, element.height, Color.White);
-                }
+                remakeCodeImage(element);
             }
             return layout;
+        }
+
+        /// <summary>
+        /// Makes the picture of a QR code ("QR" imageFile) or barcode ("BARCODE") again from the
+        /// element's text, fitted on white. Other elements stay as they are.
+        /// </summary>
+        internal static void remakeCodeImage(TicketElement element)
+        {
+            if (element.imageFile == "QR")
+            {
+                QRCodeData qr = new QRCodeGenerator().CreateQrCode(element.textString, QRCodeGenerator.ECCLevel.Q, false);
+                element.rawimage = new QRCode(qr).GetGraphic(20);
+                element.image = FixedSize(element.rawimage, element.width, element.height, Color.White);
+            }
+            else if (element.imageFile == "BARCODE")
+            {
+                element.rawimage = Code128Rendering.MakeBarcodeImage(element.textString, 2, true);
+                element.image = FixedSize(element.rawimage, element.width, element.height, Color.White);
+            }
         }
 
         #endregion

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Xml;
-using QRCoder;
 
 namespace TicketPrinter
 {
@@ -280,16 +279,9 @@ namespace TicketPrinter
                 catch { }
             }
 
-            if (element.imageFile == "QR")
+            if (element.imageFile == "QR" || element.imageFile == "BARCODE")
             {
-                QRCodeData qr = new QRCodeGenerator().CreateQrCode(element.textString, QRCodeGenerator.ECCLevel.Q, false);
-                element.rawimage = new QRCode(qr).GetGraphic(20);
-                element.image = TicketGenerator.FixedSize(element.rawimage, element.width, element.height, Color.White);
-            }
-            else if (element.imageFile == "BARCODE")
-            {
-                element.rawimage = (Image)Code128Rendering.MakeBarcodeImage(element.textString, 2, true).Clone();
-                element.image = TicketGenerator.FixedSize(element.rawimage, element.width, element.height, Color.White);
+                TicketGenerator.remakeCodeImage(element);
             }
             else if (element.imageFile != "" && zip.GetEntry(element.imageFile) != null)
             {
