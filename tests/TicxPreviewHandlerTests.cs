@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.IO.Compression;
@@ -9,8 +10,20 @@ namespace Tests
     /// <summary>
     /// The preview handler as the shell drives it: the path handed over, then the control asked for.
     /// </summary>
-    public class TicxPreviewHandlerTests
+    public class TicxPreviewHandlerTests : IDisposable
     {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "TicxPreviewHandlerTests_" + Guid.NewGuid().ToString("N"));
+
+        public TicxPreviewHandlerTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
         private static Image previewOf(string path)
         {
             TicxPreviewHandler.TicxPreviewHandler handler = new TicxPreviewHandler.TicxPreviewHandler();
@@ -19,9 +32,9 @@ namespace Tests
             return control.Controls[0].BackgroundImage;
         }
 
-        private static string zipWith(string entryName, byte[] data)
+        private string zipWith(string entryName, byte[] data)
         {
-            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ticx");
+            string path = Path.Combine(folder, Path.GetRandomFileName() + ".ticx");
             using (ZipArchive archive = ZipFile.Open(path, ZipArchiveMode.Create))
             using (Stream stream = archive.CreateEntry(entryName).Open())
             {
@@ -67,10 +80,10 @@ namespace Tests
         [Fact]
         public void MissingFileOrNoZipShowsNothing()
         {
-            string notZip = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ticx");
+            string notZip = Path.Combine(folder, "notzip.ticx");
             File.WriteAllText(notZip, "not a zip archive");
 
-            Assert.Null(previewOf(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ticx")));
+            Assert.Null(previewOf(Path.Combine(folder, "missing.ticx")));
             Assert.Null(previewOf(notZip));
         }
     }

@@ -121,10 +121,10 @@ namespace TicketPrinter
 
             if (numericXpos_Inches.Value.HasValue)
             {
-                // The spinner works in pixels, so inches are multiplied by dpi. The int cast drops
-                // any fraction toward zero: 2.5 in at 96 dpi gives 240, but 0.01 in gives 0.96 and
-                // becomes 0. Clearing the inch box also clears the pixel box.
-                numericXpos.Value = (int?)(numericXpos_Inches.Value.GetValueOrDefault() * dpi);
+                // The spinner works in pixels, so inches are multiplied by dpi and rounded to a
+                // whole pixel: 2.5 in at 96 dpi gives 240, and 0.01 in gives 0.96 and becomes 1.
+                // Clearing the inch box also clears the pixel box.
+                numericXpos.Value = (int?)Math.Round(numericXpos_Inches.Value.GetValueOrDefault() * dpi);
             }
             else
             {
@@ -139,7 +139,7 @@ namespace TicketPrinter
 
             if (numericYpos_Inches.Value.HasValue)
             {
-                numericYpos.Value = (int?)(numericYpos_Inches.Value.GetValueOrDefault() * dpi);
+                numericYpos.Value = (int?)Math.Round(numericYpos_Inches.Value.GetValueOrDefault() * dpi);
             }
             else
             {
@@ -156,9 +156,9 @@ namespace TicketPrinter
                 if (numericHeight_Inches.Value.HasValue)
                 {
 
-                    // Same inch-to-pixel conversion as the position boxes, with any fraction
-                    // truncated.
-                    int h = (int)(numericHeight_Inches.Value.GetValueOrDefault() * dpi);
+                    // Same inch-to-pixel conversion as the position boxes, rounded to a whole
+                    // pixel.
+                    int h = (int)Math.Round(numericHeight_Inches.Value.GetValueOrDefault() * dpi);
                     numericHeight.Value = h;
                     Console.WriteLine("inches: " + h);
                 }
@@ -178,7 +178,7 @@ namespace TicketPrinter
         {
             if (numericWidth_Inches.Value.HasValue)
             {
-                numericWidth.Value = (int?)(numericWidth_Inches.Value.GetValueOrDefault() * dpi);
+                numericWidth.Value = (int?)Math.Round(numericWidth_Inches.Value.GetValueOrDefault() * dpi);
             }
             else
             {

@@ -48,16 +48,20 @@ namespace TicketPrinter
         private TicketLayout optimizedticket;
 
         /// <summary>
+        /// Held while refreshAction draws the ticket and while a batch prints, so that the two
+        /// never draw the elements' pictures at once.
+        /// </summary>
+        private readonly object renderLock = new object();
+
+        /// <summary>
         /// Prints quantity tickets of the current ticket on the given printer. The page handler
-        /// pd_PrintBatchPageT draws them from optimizedticket, page after page; afterwards the last
-        /// ticket number moves on by the tickets printed and the settings are saved.
+        /// pd_PrintBatchPageT draws them from optimizedticket, page after page, as startBatch and
+        /// endBatch prepare and close the batch. No render of the preview runs meanwhile, as GDI+
+        /// cannot draw the same pictures on two threads at once.
         /// </summary>
         private void PrintBatch(int quantity, PrinterSettings printersettings)
         {
             ticketsToPrint = quantity;
-            ticketsPrinted = 0;
-            ticketsPerPage = 0;
-            optimizedticket = TicketGenerator.optimizeTicket(ticket.height, ticket.width, ticket.elements, 1.0);
 
             // Zero margins with the origin at the page corner, as the preview uses, so the
             // layout's own margins place the tickets.
@@ -66,11 +70,42 @@ namespace TicketPrinter
             printDocument.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
             printDocument.OriginAtMargins = false;
             printDocument.DefaultPageSettings.Landscape = false;
+            printDocument.BeginPrint += startBatch;
+            printDocument.EndPrint += endBatch;
             printDocument.PrintPage += new PrintPageEventHandler(this.pd_PrintBatchPageT);
-            printDocument.Print();
+            lock (renderLock)
+            {
+                printDocument.Print();
+            }
+        }
 
-            settings.lastTicketNumber += ticketsPrinted;
-            settings.save(settingsLocation);
+        /// <summary>
+        /// Starts each run of a batch, a print or a print preview, from its first ticket: the
+        /// counters at 0, and optimizedticket made again from the ticket, whose "ticket number"
+        /// elements take the last number printed, so incrementLayout numbers on from it.
+        /// </summary>
+        private void startBatch(object sender, PrintEventArgs e)
+        {
+            ticketsPrinted = 0;
+            ticketsPerPage = 0;
+            foreach (TicketElement element in ticket.elements)
+            {
+                TicketGenerator.bindTicketNumber(element, settings.lastTicketNumber);
+            }
+            optimizedticket = TicketGenerator.optimizeTicket(ticket.height, ticket.width, ticket.elements, 1.0);
+        }
+
+        /// <summary>
+        /// After a run that went to the printer (not a preview), the last ticket number moves on
+        /// by the tickets printed and the settings are saved.
+        /// </summary>
+        private void endBatch(object sender, PrintEventArgs e)
+        {
+            if (e.PrintAction != PrintAction.PrintToPreview)
+            {
+                settings.lastTicketNumber += ticketsPrinted;
+                settings.save(settingsLocation);
+            }
         }
 
         /// <summary>
@@ -250,7 +285,8 @@ namespace TicketPrinter
         /// Binds every element of layout (the current ticket when layout is null) in the order
         /// bindinglistcombobox_SelectionChanged uses: the film's fields, the selected custom
         /// binding's fields, the theatre settings, the ticket number, and the picker's showtime
-        /// last, so a later binding can overwrite an earlier one. Then redraws.
+        /// last, so a later binding can overwrite an earlier one. A QR code or barcode is made
+        /// again from the new text. Then redraws.
         /// </summary>
         private void applyBindings(TicketLayout layout)
         {
@@ -277,6 +313,7 @@ namespace TicketPrinter
                 {
                     element = TicketGenerator.bindShowtime(element, showtime);
                 }
+                TicketGenerator.remakeCodeImage(element);
                 target.elements[i] = element;
             }
 

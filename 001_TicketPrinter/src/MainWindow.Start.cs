@@ -57,8 +57,9 @@ namespace TicketPrinter
             systemLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SYSALIX_TicketMaker");
             settingsLocation = Path.Combine(systemLocation, "settings.xml");
             tempLocation = Path.Combine(systemLocation, "Temp");
-            // Made on the first start, so the menus can save the settings file there.
-            Directory.CreateDirectory(systemLocation);
+            // Made on the first start, so the menus can save the settings file there and the
+            // settings window and print dialog their page layouts.
+            Directory.CreateDirectory(Path.Combine(systemLocation, "PageLayouts"));
 
             loadSettings(settingsLocation);
             menu_showeditor.IsChecked = settings.showEditor;
@@ -94,7 +95,7 @@ namespace TicketPrinter
         /// Prints the command line's job: its film chosen and the bindings applied, the quantity
         /// on its printer (the default printer when none is named) in its page layout (else the
         /// settings' print layout). A notification says what was printed when asked, and the
-        /// program closes when asked.
+        /// program closes when asked, after the notification.
         /// </summary>
         private void printStartupJob()
         {
@@ -113,7 +114,13 @@ namespace TicketPrinter
                 growlNotifications = new NotificationWindow("Tickets Printed", ticketsPrinted + " x " + ticket.Name + " printed on " + printer.PrinterName + ".");
                 growlNotifications.Show();
             }
-            if (startupOptions.exitafterprint)
+            if (startupOptions.exitafterprint && growlNotifications != null)
+            {
+                // The notification stays for its time; the program ends when it closes.
+                Hide();
+                growlNotifications.Closed += (sender, e) => Close();
+            }
+            else if (startupOptions.exitafterprint)
             {
                 Close();
             }
@@ -205,7 +212,7 @@ namespace TicketPrinter
         /// </summary>
         private void NewCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            newLayoutWindow dlg = new newLayoutWindow();
+            newLayoutWindow dlg = new newLayoutWindow(new TicketLayout());
             if (dlg.ShowDialog() == true)
             {
                 layoutFile = null;

@@ -676,7 +676,8 @@ namespace TicketPrinter
             scrollview.Content = previewimagegrid;
 
             ticketImage = new Image();
-            gridImage = new Image();
+            // Hidden until the Show Grid menu is ticked.
+            gridImage = new Image { Visibility = Visibility.Hidden };
 
             overlayImage = new Image();
             overlayImage.MouseDown += overlayImage_MouseDown;

@@ -32,6 +32,7 @@ namespace TicketPrinter
 
         private void Storyboard_Completed(object sender, EventArgs e)
         {
+            Close();
         }
     }
 }

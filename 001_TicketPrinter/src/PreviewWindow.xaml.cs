@@ -327,9 +327,9 @@ namespace TicketPrinter
             bool? result = printDialog.ShowDialog();
             if (result == true)
             {
-                // The ticket is optimised at scale 1.0 once, before the page loop, and every cell
-                // is drawn from this copy.
-                optimizedticket = TicketGenerator.optimizeTicket(ticket.height, ticket.width, ticket.elements, 1.0);
+                // The ticket is optimised at scale 1.0 once, before the page loop, numbered on from
+                // the last ticket printed, and every cell is drawn from this copy.
+                startBatch(sender, null);
                 printAction action = printDialog.action;
                 ticketsPrinted = 0;
                 ticketsPerPage = 0;

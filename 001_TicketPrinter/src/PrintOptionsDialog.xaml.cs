@@ -52,6 +52,7 @@ namespace TicketPrinter
             }
 
             ticketQuantityUpDown.Value = settings.printQuantity;
+            maintainAspect = settings.maintainPrintAspect;
             checkboxstretch.IsChecked = !settings.maintainPrintAspect;
 
             string exeDir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
@@ -301,6 +302,11 @@ namespace TicketPrinter
 
         private void printPreviewButton_Click(object sender, RoutedEventArgs e)
         {
+            if (pageLayoutListBox.SelectedItem == null)
+            {
+                MessageBox.Show("Please select a page layout.");
+                return;
+            }
             this.action = printAction.Preview;
             this.DialogResult = true;
             this.Close();

@@ -47,9 +47,9 @@ namespace TicketPrinter
         public Color snaplinecolor = Color.Blue;
 
         /// <summary>
-        /// Writes the settings as the same XML that SettingsWindow.saveTheaterInfo writes, which
-        /// TicketGenerator.importSettings reads. The snap choices are not part of that XML. Any
-        /// failure is swallowed and the existing file is left as it was.
+        /// Writes the settings as the XML that SettingsWindow.saveTheaterInfo writes, with the snap
+        /// choices besides, which TicketGenerator.importSettings reads. Any failure is swallowed
+        /// and the existing file is left as it was.
         /// </summary>
         public void save(string file)
         {
@@ -83,6 +83,8 @@ namespace TicketPrinter
                 addNode(root, "SnapLineColor", ColorTranslator.ToHtml(snaplinecolor));
                 addNode(root, "IdentifierColor", ColorTranslator.ToHtml(identifiercolor));
                 addNode(root, "SnapDistance", snapDistance.ToString());
+                addNode(root, "SnapToGrid", snapToGrid.ToString());
+                addNode(root, "SnapToElement", snapToElement.ToString());
                 doc.Save(file);
             }
             catch

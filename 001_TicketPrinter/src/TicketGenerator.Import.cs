@@ -51,6 +51,8 @@ namespace TicketPrinter
                             case "snaplinecolor": settings.snaplinecolor = ColorTranslator.FromHtml(child.InnerText); break;
                             case "identifiercolor": settings.identifiercolor = ColorTranslator.FromHtml(child.InnerText); break;
                             case "snapdistance": settings.snapDistance = Convert.ToInt32(child.InnerText); break;
+                            case "snaptogrid": settings.snapToGrid = Convert.ToBoolean(child.InnerText); break;
+                            case "snaptoelement": settings.snapToElement = Convert.ToBoolean(child.InnerText); break;
                             default: break;
                         }
                     }

@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -38,8 +39,9 @@ namespace TicketPrinter
 
         /// <summary>
         /// Draws the ticket on white, width x height, then scales it by scale. Elements are drawn
-        /// in list order, so later elements lie on top. With layers given, only elements whose
-        /// zorder is among them are drawn; an empty list draws every element.
+        /// by layer (zorder), then in list order, so higher layers and later elements lie on top,
+        /// as the editor's hitTest finds them. With layers given, only elements whose zorder is
+        /// among them are drawn; an empty list draws every element.
         /// </summary>
         public static Bitmap createTicket(TicketLayout layout, double scale, List<int> layers)
         {
@@ -48,7 +50,7 @@ namespace TicketPrinter
             {
                 g.Clear(Color.White);
             }
-            foreach (TicketElement element in layout.elements)
+            foreach (TicketElement element in layout.elements.OrderBy(e => e.zorder))
             {
                 if (layers.Count == 0 || layers.Contains(element.zorder))
                 {
@@ -162,21 +164,26 @@ namespace TicketPrinter
         }
 
         /// <summary>
-        /// Draws the element's image, turned by imageRotation, faded by imageTransparency and
-        /// placed by its alignments, at its own size.
+        /// Draws the element's picture (the unfitted rawimage where there is one), turned by
+        /// imageRotation, fitted inside the element keeping its proportions, faded by
+        /// imageTransparency and placed by its alignments.
         /// </summary>
         private static void drawImage(Graphics g, TicketElement element)
         {
-            using (Image picture = (Image)element.image.Clone())
+            using (Image picture = (Image)(element.rawimage ?? element.image).Clone())
             using (ImageAttributes attributes = new ImageAttributes())
             {
                 picture.RotateFlip(element.imageRotation);
                 ColorMatrix matrix = new ColorMatrix();
                 matrix.Matrix33 = element.imageTransparency;
                 attributes.SetColorMatrix(matrix);
-                int x = offset(alignmentOf(element.imageHorizontalAlignment), element.width - picture.Width);
-                int y = offset(alignmentOf(element.imageVerticalAlignment), element.height - picture.Height);
-                g.DrawImage(picture, new Rectangle(x, y, picture.Width, picture.Height), 0, 0, picture.Width, picture.Height, GraphicsUnit.Pixel, attributes);
+                float fit = Math.Min((float)element.width / picture.Width, (float)element.height / picture.Height);
+                int width = (int)(picture.Width * fit);
+                int height = (int)(picture.Height * fit);
+                int x = offset(alignmentOf(element.imageHorizontalAlignment), element.width - width);
+                int y = offset(alignmentOf(element.imageVerticalAlignment), element.height - height);
+                g.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                g.DrawImage(picture, new Rectangle(x, y, width, height), 0, 0, picture.Width, picture.Height, GraphicsUnit.Pixel, attributes);
             }
         }
 
@@ -394,7 +401,8 @@ namespace TicketPrinter
         /// Makes a layout for printing many tickets of height x width scaled by scale. Each run of
         /// elements that are not incremental is drawn once into a picture that fills the ticket;
         /// incremental elements stay as copies, so incrementLayout numbers them without changing
-        /// the source elements. The stacking order is kept.
+        /// the source elements. The elements are taken in createTicket's drawing order, and the
+        /// result, all on layer 0, is drawn in list order.
         /// </summary>
         public static TicketLayout optimizeTicket(int height, int width, List<TicketElement> elements, double scale)
         {
@@ -402,7 +410,7 @@ namespace TicketPrinter
             layout.height = (int)(height * scale);
             layout.width = (int)(width * scale);
             Bitmap layer = null;
-            foreach (TicketElement element in elements)
+            foreach (TicketElement element in elements.OrderBy(e => e.zorder))
             {
                 if (!element.isIncrmental)
                 {
@@ -419,6 +427,7 @@ namespace TicketPrinter
                     layer = null;
                 }
                 TicketElement copy = new TicketElement(element, element.name, (int)(element.xpos * scale), (int)(element.ypos * scale));
+                copy.zorder = 0;
                 copy.width = (int)(element.width * scale);
                 copy.height = (int)(element.height * scale);
                 copy.textSize = (int)(element.textSize * scale);

@@ -11,9 +11,10 @@ using System.Xml;
 namespace TicketPrinter
 {
     /// <summary>
-    /// A ticket design: its name, author, size in pixels at designDpi, and its elements. List
-    /// order is stacking order, the first element drawn first. Saved as a .ticx file: a zip
-    /// archive with layout.xml, each custom picture under its imageFile name, and preview.bmp.
+    /// A ticket design: its name, author, size in pixels at designDpi, and its elements. Within a
+    /// layer (zorder) list order is stacking order, the first element drawn first. Saved as a
+    /// .ticx file: a zip archive with layout.xml, each custom picture under its element's place
+    /// and imageFile name, and preview.bmp.
     /// </summary>
     public class TicketLayout
     {
@@ -62,9 +63,10 @@ namespace TicketPrinter
         }
 
         /// <summary>
-        /// Writes the layout as a .ticx zip archive, replacing any file of that name. Custom
-        /// pictures are stored as PNG under their imageFile name, once per name; QR and barcode
-        /// pictures are not stored, as loadFromFile makes them again from the text.
+        /// Writes the layout as a .ticx zip archive, replacing any file of that name. Each custom
+        /// picture is stored as PNG under its element's place in the list and its imageFile name
+        /// ("2/logo.png"); QR and barcode pictures are not stored, as loadFromFile makes them
+        /// again from the text.
         /// </summary>
         public void saveToFile(string file)
         {
@@ -86,14 +88,14 @@ namespace TicketPrinter
                 Settings.addNode(e, "ypos", element.ypos.ToString());
                 Settings.addNode(e, "zorder", element.zorder.ToString());
                 Settings.addNode(e, "fieldBinding", element.fieldBinding);
-                Settings.addNode(e, "gradientColor1", ColorTranslator.ToHtml(element.gradientColor1));
-                Settings.addNode(e, "gradientColor2", ColorTranslator.ToHtml(element.gradientColor2));
+                Settings.addNode(e, "gradientColor1", colorToText(element.gradientColor1));
+                Settings.addNode(e, "gradientColor2", colorToText(element.gradientColor2));
                 Settings.addNode(e, "gradientdirection", element.gradientdirection.ToString());
                 Settings.addNode(e, "gradientTransparency", element.gradientTransparency.ToString(CultureInfo.InvariantCulture));
                 Settings.addNode(e, "textString", element.textString);
                 Settings.addNode(e, "textFont", element.textFont);
                 Settings.addNode(e, "textSize", element.textSize.ToString());
-                Settings.addNode(e, "textColor", ColorTranslator.ToHtml(element.textColor));
+                Settings.addNode(e, "textColor", colorToText(element.textColor));
                 XmlNode styles = e.AppendChild(doc.CreateNode(XmlNodeType.Element, "textStyle", null));
                 foreach (FontStyle style in element.textStyle)
                 {
@@ -111,7 +113,7 @@ namespace TicketPrinter
                     Settings.addNode(sides, "Side", side);
                 }
                 Settings.addNode(e, "boarderThickness", element.boarderThickness.ToString());
-                Settings.addNode(e, "boarderColor", ColorTranslator.ToHtml(element.boarderColor));
+                Settings.addNode(e, "boarderColor", colorToText(element.boarderColor));
                 Settings.addNode(e, "isIncrmental", element.isIncrmental.ToString());
                 XmlNode corners = e.AppendChild(doc.CreateNode(XmlNodeType.Element, "roundedCorners", null));
                 foreach (string corner in element.roundedCorners)
@@ -136,17 +138,33 @@ namespace TicketPrinter
                 {
                     doc.Save(entry);
                 }
-                List<string> pictures = new List<string>();
-                foreach (TicketElement element in elements)
+                for (int i = 0; i < elements.Count; i++)
                 {
-                    if (element.rawimage != null && element.imageFile != "" && element.imageFile != "QR" && element.imageFile != "BARCODE" && !pictures.Contains(element.imageFile))
+                    TicketElement element = elements[i];
+                    if (element.rawimage != null && element.imageFile != "" && element.imageFile != "QR" && element.imageFile != "BARCODE")
                     {
-                        pictures.Add(element.imageFile);
-                        addPicture(zip, element.imageFile, element.rawimage, ImageFormat.Png);
+                        addPicture(zip, i + "/" + element.imageFile, element.rawimage, ImageFormat.Png);
                     }
                 }
                 addPicture(zip, "preview.bmp", TicketGenerator.createTicket(this, 1, new List<int>()), ImageFormat.Bmp);
             }
+        }
+
+        /// <summary>
+        /// An opaque or named colour as ColorTranslator.ToHtml writes it ("#0A141E", "Red",
+        /// "Transparent"); any other as #AARRGGBB, so its alpha is kept.
+        /// </summary>
+        static string colorToText(Color color)
+        {
+            return color.A == 255 || color.IsNamedColor ? ColorTranslator.ToHtml(color) : "#" + color.ToArgb().ToString("X8");
+        }
+
+        /// <summary>
+        /// Reads a colour as colorToText writes it.
+        /// </summary>
+        static Color colorFromText(string text)
+        {
+            return text.Length == 9 && text[0] == '#' ? Color.FromArgb(Convert.ToInt32(text.Substring(1), 16)) : ColorTranslator.FromHtml(text);
         }
 
         /// <summary>
@@ -194,7 +212,7 @@ namespace TicketPrinter
                             case "elements":
                                 foreach (XmlNode xElement in child)
                                 {
-                                    layout.elements.Add(readElement(xElement, zip));
+                                    layout.elements.Add(readElement(xElement, zip, layout.elements.Count + "/"));
                                 }
                                 break;
                             default: break;
@@ -207,9 +225,10 @@ namespace TicketPrinter
         }
 
         /// <summary>
-        /// Makes one element from its XML node and restores its picture.
+        /// Makes one element from its XML node and restores its picture from the entry under
+        /// folder, the element's place in the list.
         /// </summary>
-        static TicketElement readElement(XmlNode node, ZipArchive zip)
+        static TicketElement readElement(XmlNode node, ZipArchive zip, string folder)
         {
             TicketElement element = new TicketElement("");
             foreach (XmlNode child in node)
@@ -225,14 +244,14 @@ namespace TicketPrinter
                         case "ypos": element.ypos = Convert.ToInt32(child.InnerText); break;
                         case "zorder": element.zorder = Convert.ToInt32(child.InnerText); break;
                         case "fieldbinding": element.fieldBinding = child.InnerText; break;
-                        case "gradientcolor1": element.gradientColor1 = ColorTranslator.FromHtml(child.InnerText); break;
-                        case "gradientcolor2": element.gradientColor2 = ColorTranslator.FromHtml(child.InnerText); break;
+                        case "gradientcolor1": element.gradientColor1 = colorFromText(child.InnerText); break;
+                        case "gradientcolor2": element.gradientColor2 = colorFromText(child.InnerText); break;
                         case "gradientdirection": element.gradientdirection = (LinearGradientMode)Enum.Parse(typeof(LinearGradientMode), child.InnerText); break;
                         case "gradienttransparency": element.gradientTransparency = Convert.ToSingle(child.InnerText, CultureInfo.InvariantCulture); break;
                         case "textstring": element.textString = child.InnerText; break;
                         case "textfont": element.textFont = child.InnerText; break;
                         case "textsize": element.textSize = Convert.ToInt32(child.InnerText); break;
-                        case "textcolor": element.textColor = ColorTranslator.FromHtml(child.InnerText); break;
+                        case "textcolor": element.textColor = colorFromText(child.InnerText); break;
                         case "textstyle":
                             List<FontStyle> styles = new List<FontStyle>();
                             foreach (XmlNode style in child)
@@ -255,7 +274,7 @@ namespace TicketPrinter
                             }
                             break;
                         case "boarderthickness": element.boarderThickness = Convert.ToInt32(child.InnerText); break;
-                        case "boardercolor": element.boarderColor = ColorTranslator.FromHtml(child.InnerText); break;
+                        case "boardercolor": element.boarderColor = colorFromText(child.InnerText); break;
                         case "isincrmental": element.isIncrmental = Convert.ToBoolean(child.InnerText); break;
                         case "roundedcorners":
                             element.roundedCorners = new List<string>();
@@ -283,12 +302,12 @@ namespace TicketPrinter
             {
                 TicketGenerator.remakeCodeImage(element);
             }
-            else if (element.imageFile != "" && zip.GetEntry(element.imageFile) != null)
+            else if (element.imageFile != "" && zip.GetEntry(folder + element.imageFile) != null)
             {
                 // GDI+ reads the picture from its stream while in use, so the copy in memory is
                 // left open.
                 MemoryStream picture = new MemoryStream();
-                using (Stream entry = zip.GetEntry(element.imageFile).Open())
+                using (Stream entry = zip.GetEntry(folder + element.imageFile).Open())
                 {
                     entry.CopyTo(picture);
                 }

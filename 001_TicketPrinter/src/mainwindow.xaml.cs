@@ -73,7 +73,7 @@ namespace TicketPrinter
                 }
                 firstundo = true;
                 // Rendering runs on a separate thread so the window stays responsive. Each refresh
-                // starts its own thread, so quick edits can render at the same time.
+                // starts its own thread; quick edits' renders take turns on renderLock.
                 Thread t1 = new Thread(refreshAction);
 
                 t1.Start();
@@ -109,13 +109,17 @@ namespace TicketPrinter
         }
 
         /// <summary>
-        /// Runs off the UI thread. Only the createTicket call happens here, and every control
-        /// update is queued to the Dispatcher.
+        /// Runs off the UI thread. Only the createTicket call happens here, under renderLock, and
+        /// every control update is queued to the Dispatcher.
         /// </summary>
         private void refreshAction()
         {
             this.Dispatcher.BeginInvoke(new Action(() => { this.showProgress("Rendering Ticket, please wait."); }));
-            Bitmap newPreview = (Bitmap)TicketGenerator.createTicket(this.ticket, this.previewScale, this.activeLayers);
+            Bitmap newPreview;
+            lock (renderLock)
+            {
+                newPreview = (Bitmap)TicketGenerator.createTicket(this.ticket, this.previewScale, this.activeLayers);
+            }
             // Dispatcher items queued at the same priority run in order, so previewBitmap is
             // assigned before the next item reads it for the image source.
             this.Dispatcher.BeginInvoke(new Action(() => { this.previewBitmap = newPreview; }));
@@ -232,6 +236,12 @@ namespace TicketPrinter
         private snapResult snapTest(TicketElement element, double x, double y, int snapDistance)
         {
             snapResult result = new snapResult();
+            // During a resize only the moving edge may snap, so the fixed edge cannot decide
+            // where the moving one goes.
+            bool leftEdge = mouseFunction != MainWindow.mouseMoveFunction.resizeRight;
+            bool rightEdge = mouseFunction != MainWindow.mouseMoveFunction.resizeLeft;
+            bool topEdge = mouseFunction != MainWindow.mouseMoveFunction.resizeBottom;
+            bool bottomEdge = mouseFunction != MainWindow.mouseMoveFunction.resizeTop;
             System.Windows.Point snapToPoint = new System.Windows.Point(-1.0, -1.0);
             System.Windows.Point snapSize = new System.Windows.Point(-1.0, -1.0);
             if ((bool)menu_snaptogrid.IsChecked)
@@ -242,13 +252,13 @@ namespace TicketPrinter
                 {
                     foreach (int num in AlignmentGrid.vertical)
                     {
-                        if ((double)(num + snapDistance) > (double)element.xpos + x && (double)(num - snapDistance) < (double)element.xpos + x)
+                        if (leftEdge && (double)(num + snapDistance) > (double)element.xpos + x && (double)(num - snapDistance) < (double)element.xpos + x)
                         {
                             snapToPoint.X = (double)num;
                             Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
                             result.snapLeft = true;
                         }
-                        else if ((double)(num + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(num - snapDistance) < (double)element.xpos + (double)element.width + x)
+                        else if (rightEdge && (double)(num + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(num - snapDistance) < (double)element.xpos + (double)element.width + x)
                         {
                             snapToPoint.X = (double)(num - element.width);
                             Console.WriteLine("SNAP RIGHT EDGE TO x: " + (object)snapToPoint.X);
@@ -261,13 +271,13 @@ namespace TicketPrinter
                 {
                     foreach (int num in AlignmentGrid.horizontal)
                     {
-                        if ((double)(num + snapDistance) > (double)element.ypos + y && (double)(num - snapDistance) < (double)element.ypos + y)
+                        if (topEdge && (double)(num + snapDistance) > (double)element.ypos + y && (double)(num - snapDistance) < (double)element.ypos + y)
                         {
                             snapToPoint.Y = (double)num;
                             Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
                             result.snapTop = true;
                         }
-                        else if ((double)(num + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(num - snapDistance) < (double)element.ypos + (double)element.height + y)
+                        else if (bottomEdge && (double)(num + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(num - snapDistance) < (double)element.ypos + (double)element.height + y)
                         {
                             snapToPoint.Y = (double)(num - element.height);
                             Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
@@ -289,25 +299,25 @@ namespace TicketPrinter
                         // right to right. Only the first match in that order applies.
                         if (this.mouseFunction != MainWindow.mouseMoveFunction.resizeTop && this.mouseFunction != MainWindow.mouseMoveFunction.resizeBottom)
                         {
-                            if ((double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + x)
+                            if (leftEdge && (double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + x)
                             {
                                 snapToPoint.X = (double)(element1.xpos + element1.width);
                                 Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
                                 result.snapLeft = true;
                             }
-                            else if ((double)(element1.xpos + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + (double)element.width + x)
+                            else if (rightEdge && (double)(element1.xpos + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + (double)element.width + x)
                             {
                                 snapToPoint.X = (double)(element1.xpos - element.width);
                                 Console.WriteLine("SNAP RIGHT EDGE TO x: " + (object)(snapToPoint.X + element.width));
                                 result.snapRight = true;
                             }
-                            else if ((double)(element1.xpos + snapDistance) > (double)element.xpos + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + x)
+                            else if (leftEdge && (double)(element1.xpos + snapDistance) > (double)element.xpos + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + x)
                             {
                                 snapToPoint.X = (double)element1.xpos;
                                 Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
                                 result.snapLeft = true;
                             }
-                            else if ((double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + (double)element.width + x)
+                            else if (rightEdge && (double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + (double)element.width + x)
                             {
                                 snapToPoint.X = (double)(element1.xpos + element1.width - element.width);
                                 Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
@@ -316,25 +326,25 @@ namespace TicketPrinter
                         }
                         if (this.mouseFunction != MainWindow.mouseMoveFunction.resizeLeft && this.mouseFunction != MainWindow.mouseMoveFunction.resizeRight)
                         {
-                            if ((double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + y)
+                            if (topEdge && (double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + y)
                             {
                                 snapToPoint.Y = (double)(element1.ypos + element1.height);
                                 Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
                                 result.snapTop = true;
                             }
-                            else if ((double)(element1.ypos + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + (double)element.height + y)
+                            else if (bottomEdge && (double)(element1.ypos + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + (double)element.height + y)
                             {
                                 snapToPoint.Y = (double)(element1.ypos - element.height);
                                 Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
                                 result.snapBottom = true;
                             }
-                            else if ((double)(element1.ypos + snapDistance) > (double)element.ypos + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + y)
+                            else if (topEdge && (double)(element1.ypos + snapDistance) > (double)element.ypos + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + y)
                             {
                                 snapToPoint.Y = (double)element1.ypos;
                                 Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
                                 result.snapTop = true;
                             }
-                            else if ((double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + (double)element.height + y)
+                            else if (bottomEdge && (double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + (double)element.height + y)
                             {
                                 snapToPoint.Y = (double)(element1.ypos + element1.height - element.height);
                                 Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
@@ -592,12 +602,12 @@ namespace TicketPrinter
                 this.ticketsPerPage = 0;
                 this.selectedprintlayout = printoptions.selectedPageLayout;
                 this.ticketsToPrint = printoptions.selectedPrintQuantity;
+                settings.maintainPrintAspect = printoptions.maintainAspect;
                 if (printoptions.action == printAction.Print)
                 {
 
                     this.selectedprintlayout = printoptions.selectedPageLayout;
                     this.ticketsToPrint = printoptions.selectedPrintQuantity;
-                    settings.maintainPrintAspect = printoptions.maintainAspect;
                     PrintBatch(printoptions.selectedPrintQuantity, printoptions.printersettings);
                 }
                 if (printoptions.action == printAction.Preview)
@@ -615,8 +625,10 @@ namespace TicketPrinter
                     printDocument.OriginAtMargins = false;
                     printDocument.DefaultPageSettings.Landscape = false;
 
-                    // Built at scale 1.0 for the page handler to use while the preview renders.
-                    this.optimizedticket = TicketGenerator.optimizeTicket(this.ticket.height, this.ticket.width, this.ticket.elements, 1.0);
+                    // Each run, the preview's and a print started from its window, starts the
+                    // batch again from its first ticket and numbers on from the last printed.
+                    printDocument.BeginPrint += startBatch;
+                    printDocument.EndPrint += endBatch;
                     printDocument.PrintPage += new PrintPageEventHandler(this.pd_PrintBatchPageT);
                     System.Windows.Forms.PrintPreviewDialog printPreviewDialog = new System.Windows.Forms.PrintPreviewDialog();
                     printPreviewDialog.Document = printDocument;
@@ -702,6 +714,7 @@ namespace TicketPrinter
                         this.showtime = datetimepickerShowtime.Value.Value;
                         currentlySelectedElement = TicketGenerator.bindShowtime(currentlySelectedElement, showtime);
                     }
+                    TicketGenerator.remakeCodeImage(currentlySelectedElement);
 
                     populateElementDetails(currentlySelectedElement);
                     refresh(true);
@@ -868,8 +881,8 @@ namespace TicketPrinter
 
         /// <summary>
         /// Moves the element one place later in the list. After removal, index + 2 becomes index +
-        /// 1 once decremented, and it is clamped to the last slot. For example, in a list of 3 the
-        /// element at index 1 is reinserted at index 2.
+        /// 1 once decremented, and it is clamped to the end of the list. For example, in a list of
+        /// 3 the element at index 1 is reinserted at index 2.
         /// </summary>
         private void bringforward_Click(object sender, RoutedEventArgs e)
         {
@@ -879,8 +892,8 @@ namespace TicketPrinter
             int index2 = index1 + 2;
             if (index2 > index1)
                 --index2;
-            if (index2 >= this.ticket.elements.Count)
-                index2 = this.ticket.elements.Count - 1;
+            if (index2 > this.ticket.elements.Count)
+                index2 = this.ticket.elements.Count;
             this.ticket.elements.Insert(index2, element);
             this.refresh(true);
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -29,6 +30,8 @@ namespace TicketPrinter
             // ValueChanged handler, which updates the paired inch box.
             InitializeComponent();
             this.ticket = _ticket;
+            // The ticket's own dpi, so the inch boxes and the DPI box's handler keep its pixels.
+            this.dpi = ticket.designDpi;
             this.authorTextBox.Text = ticket.Author;
             this.heightUpDown.Value = ticket.height;
             this.widthUpDown.Value = ticket.width;
@@ -79,10 +82,10 @@ namespace TicketPrinter
         {
             if (this.numericWidth_Inches.Value != null)
             {
-                // Truncates toward zero: 2.001 in at 400 dpi gives 800 px. Setting the pixel box
+                // Rounds to whole pixels: 2.001 in at 400 dpi gives 800 px. Setting the pixel box
                 // fires its handler, which resets the inch box to 800 / 400 = 2, so the inch value
                 // snaps to whole pixels.
-                this.widthUpDown.Value = (int)(this.numericWidth_Inches.Value * dpi);
+                this.widthUpDown.Value = (int)Math.Round(this.numericWidth_Inches.Value.Value * dpi);
             }
             else
             {
@@ -94,7 +97,7 @@ namespace TicketPrinter
         {
             if (this.numericHeight_Inches.Value != null)
             {
-                this.heightUpDown.Value = (int)(this.numericHeight_Inches.Value * dpi);
+                this.heightUpDown.Value = (int)Math.Round(this.numericHeight_Inches.Value.Value * dpi);
             }
             else
             {
@@ -108,10 +111,9 @@ namespace TicketPrinter
             {
                 this.dpi = this.dpiUpDown.Value.Value;
                 // Keeps the inch sizes and rescales the pixel counts, e.g. 2 in goes from 800 px
-                // to 600 px at 300 dpi. An empty inch box makes the product null and the cast to
-                // int throws.
-                this.widthUpDown.Value = (int)(this.numericWidth_Inches.Value * dpi);
-                this.heightUpDown.Value = (int)(this.numericHeight_Inches.Value * dpi);
+                // to 600 px at 300 dpi. An empty inch box throws.
+                this.widthUpDown.Value = (int)Math.Round(this.numericWidth_Inches.Value.Value * dpi);
+                this.heightUpDown.Value = (int)Math.Round(this.numericHeight_Inches.Value.Value * dpi);
             }
         }
 

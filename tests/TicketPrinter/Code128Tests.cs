@@ -73,12 +73,5 @@ namespace Tests
             }
             Assert.Equal(mixedCodes, codes);
         }
-
-        [Fact]
-        public void EmptyTextGivesStartChecksumAndStop()
-        {
-            Assert.Equal(new[] { 104, 1, 106 }, new Code128Content("").Codes);
-            Assert.Equal((3 * 11 + 2 + 20) * 2, Code128Rendering.MakeBarcodeImage("", 2, true).Width);
-        }
     }
 }

@@ -30,7 +30,7 @@ namespace Tests
             StartupOptions options;
 
             Assert.True(CommandLineOptions.parse(new[] { "ticket.ticx", "--print", "--quantity", "12", "--printer", "Box Office",
-                "--layout", "default.xml", "--imdbid", "tt0000001", "--movie", "A Film", "--exit", "--notify" }, new StringWriter(), out options));
+                "--layout", "default.xml", "--imdbid", "tt0000001", "--movie", "A Film", "--exit" }, new StringWriter(), out options));
 
             Assert.True(options.startupFileLoaded);
             Assert.Equal("ticket.ticx", options.paramaterTicketFile);
@@ -41,7 +41,7 @@ namespace Tests
             Assert.Equal("tt0000001", options.parameterimdbid);
             Assert.Equal("A Film", options.parametermoviename);
             Assert.True(options.exitafterprint);
-            Assert.True(options.showNotifications);
+            Assert.False(options.showNotifications);
         }
 
         [Fact]

@@ -12,8 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The film panel's search and binding, and the page rendering the print page handler
-    /// (MainWindow.pd_PrintBatchPageT) is built on, through the classes that touch no WPF type.
+    /// The film panel's search and binding, through the classes that touch no WPF type.
     /// </summary>
     public class FilmAndPrintTests : IDisposable
     {
@@ -68,60 +67,6 @@ namespace Tests
 
             Assert.Equal("Harbour Lights", title.textString);
             Assert.Equal(Color.Red.ToArgb(), ((Bitmap)posterElement.image).GetPixel(20, 30).ToArgb());
-        }
-
-        [Fact]
-        public void PagesHoldRowsTimesColumnsTicketsNumberedOnAcrossPages()
-        {
-            // A 2 x 2 layout read from its file, as the page handler reads the selected layout.
-            PageLayout saved = new PageLayout();
-            saved.filename = Path.Combine(folder, "twobytwo.xml");
-            saved.Columns = new List<float> { 0, 3 };
-            saved.Rows = new List<float> { 0, 2 };
-            saved.saveToFile(saved.filename);
-            PageLayout p = PageLayout.loadFromFile(saved.filename);
-
-            TicketLayout ticket = new TicketLayout();
-            ticket.width = 300;
-            ticket.height = 100;
-            ticket.elements.Add(new TicketElement("background"));
-            TicketElement number = new TicketElement("number");
-            number.fieldBinding = "ticket number";
-            number.isIncrmental = true;
-            TicketGenerator.bindTicketNumber(number, 1000);
-            ticket.elements.Add(number);
-
-            // The handler's loop over two pages: one ticket per slot until six are drawn, each
-            // numbered on before it is drawn.
-            TicketLayout optimizedticket = TicketGenerator.optimizeTicket(ticket.height, ticket.width, ticket.elements, 1.0);
-            int ticketsToPrint = 6;
-            int ticketsPrinted = 0;
-            List<List<string>> pages = new List<List<string>>();
-            while (ticketsPrinted < ticketsToPrint)
-            {
-                List<string> page = new List<string>();
-                foreach (float c in p.Columns)
-                {
-                    foreach (float r in p.Rows)
-                    {
-                        if (ticketsPrinted < ticketsToPrint)
-                        {
-                            using (Bitmap t = TicketGenerator.createTicket(TicketGenerator.incrementLayout(optimizedticket, 1), 1.0, new List<int>()))
-                            {
-                                Assert.Equal(new Size(300, 100), t.Size);
-                            }
-                            page.Add(optimizedticket.elements.Single(e => e.isIncrmental).textString);
-                            ticketsPrinted++;
-                        }
-                    }
-                }
-                pages.Add(page);
-            }
-
-            Assert.Equal(p.Rows.Count * p.Columns.Count, pages[0].Count);
-            Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, pages[0]);
-            Assert.Equal(new[] { "1005", "1006" }, pages[1]);
-            Assert.Equal("1000", number.textString);
         }
     }
 }

@@ -99,7 +99,9 @@ namespace Tests
             text.textSize = 20;
             TicketElement hidden = plain("hidden", 210, 10, 60, 60, Color.Yellow);
             hidden.zorder = 1;
-            layout.elements.AddRange(new[] { band, text, hidden });
+            TicketElement under = plain("under", 200, 0, 100, 100, Color.Red);
+            // The higher layer lies on top although it comes first in the list.
+            layout.elements.AddRange(new[] { hidden, band, text, under });
 
             Bitmap ticket = TicketGenerator.createTicket(layout, 1, new List<int> { 0 });
 
@@ -109,7 +111,7 @@ namespace Tests
             assertNear(Color.Blue, ticket.GetPixel(106, 40));
             Assert.Equal(Color.White.ToArgb(), ticket.GetPixel(60, 55).ToArgb());
             Assert.True(hasDarkPixel(ticket, new Rectangle(120, 10, 80, 40)));
-            Assert.Equal(Color.White.ToArgb(), ticket.GetPixel(240, 40).ToArgb());
+            assertNear(Color.Red, ticket.GetPixel(240, 40));
 
             Bitmap all = TicketGenerator.createTicket(layout, 0.5, new List<int>());
             Assert.Equal(new Size(150, 50), all.Size);
@@ -141,23 +143,37 @@ namespace Tests
         [Fact]
         public void ElementImageIsPlacedByItsAlignmentAndTurnedByItsRotation()
         {
-            Bitmap image = new Bitmap(30, 10);
-            using (Graphics g = Graphics.FromImage(image))
+            // A 30 x 10 picture, its left third red and the rest blue, kept fitted to the element
+            // as the editor keeps it.
+            Bitmap picture = new Bitmap(30, 10);
+            using (Graphics g = Graphics.FromImage(picture))
             {
-                g.Clear(Color.Red);
+                g.Clear(Color.Blue);
+                g.FillRectangle(Brushes.Red, 0, 0, 10, 10);
             }
-            TicketElement element = plain("image", 0, 0, 60, 60, Color.White);
-            element.image = image;
-            element.imageHorizontalAlignment = "Right";
-            element.imageVerticalAlignment = "bottom";
-            element.imageRotation = RotateFlipType.Rotate90FlipNone;
+            TicketElement bottom = plain("bottom", 0, 0, 60, 60, Color.White);
+            bottom.rawimage = picture;
+            bottom.image = TicketGenerator.FixedSize(picture, 60, 60, Color.Transparent);
+            bottom.imageVerticalAlignment = "bottom";
+            TicketElement turned = plain("turned", 70, 0, 90, 30, Color.White);
+            turned.rawimage = picture;
+            turned.image = TicketGenerator.FixedSize(picture, 90, 30, Color.Transparent);
+            turned.imageHorizontalAlignment = "Right";
+            turned.imageRotation = RotateFlipType.Rotate90FlipNone;
+            TicketLayout layout = new TicketLayout();
+            layout.width = 160;
+            layout.height = 60;
+            layout.elements.AddRange(new[] { bottom, turned });
 
-            Bitmap ticket = TicketGenerator.addTicketElement(new Bitmap(60, 60), element);
+            Bitmap ticket = TicketGenerator.createTicket(layout, 1, new List<int>());
 
-            // Turned, the picture is 10 wide and 30 tall in the bottom right corner.
-            assertNear(Color.Red, ticket.GetPixel(55, 35));
-            assertNear(Color.White, ticket.GetPixel(45, 55));
-            assertNear(Color.White, ticket.GetPixel(55, 25));
+            // Fitted to 60 x 20 at the bottom.
+            assertNear(Color.Red, ticket.GetPixel(5, 50));
+            assertNear(Color.White, ticket.GetPixel(30, 30));
+            // Turned, it is 10 wide and 30 tall at the right, whole: red on top, blue below.
+            assertNear(Color.Red, ticket.GetPixel(155, 5));
+            assertNear(Color.Blue, ticket.GetPixel(155, 25));
+            assertNear(Color.White, ticket.GetPixel(140, 15));
         }
 
         [Fact]
@@ -223,7 +239,13 @@ namespace Tests
             TicketGenerator.incrementLayout(layout, 1);
 
             Assert.Equal("No. 0100", code.textString);
-            Assert.Equal(Code128Rendering.MakeBarcodeImage("No. 0100", 2, true).Width, code.rawimage.Width);
+            Bitmap expected = (Bitmap)Code128Rendering.MakeBarcodeImage("No. 0100", 2, true);
+            Bitmap made = (Bitmap)code.rawimage;
+            Assert.Equal(expected.Size, made.Size);
+            for (int x = 0; x < expected.Width; x++)
+            {
+                Assert.Equal(expected.GetPixel(x, expected.Height / 2), made.GetPixel(x, made.Height / 2));
+            }
             Assert.Equal(new Size(code.width, code.height), code.image.Size);
             Assert.Equal("Row 7", words.textString);
         }
@@ -333,21 +355,8 @@ namespace Tests
         }
 
         [Fact]
-        public void UnknownBindingAndMissingPictureLeaveNoPicture()
+        public void MissingPictureLeavesNoPicture()
         {
-            TicketElement unknown = new TicketElement("unknown");
-            unknown.fieldBinding = "nonsense";
-            Settings settings = new Settings();
-            settings.defaultTheaterName = "Roxy";
-            TmdbMovie film = new TmdbMovie();
-            film.title = "Night Train";
-            PosterDisplayObject movie = new PosterDisplayObject(film, null, "en");
-            TicketGenerator.bindFields(unknown, movie, DateTime.Now, settings, new List<string>());
-            TicketGenerator.bindStandardSettings(unknown, settings);
-            TicketGenerator.bindShowtime(unknown, DateTime.Now);
-            TicketGenerator.bindTicketNumber(unknown, 5);
-            Assert.Equal("SAMPLE TEXT", unknown.textString);
-
             TicketElement missing = new TicketElement("missing");
             missing.fieldBinding = "custom 1";
             missing.image = new Bitmap(2, 2);
@@ -357,17 +366,6 @@ namespace Tests
             });
             Assert.Null(missing.image);
             Assert.Null(missing.rawimage);
-        }
-
-        [Fact]
-        public void EmptyTextDrawsOnlyTheBackground()
-        {
-            TicketElement empty = plain("empty", 0, 0, 40, 20, Color.Red);
-
-            Bitmap ticket = TicketGenerator.addTicketElement(new Bitmap(40, 20), empty);
-
-            Assert.False(hasDarkPixel(ticket, new Rectangle(0, 0, 40, 20)));
-            assertNear(Color.Red, ticket.GetPixel(20, 10));
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -29,6 +31,37 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
+        /// <summary>
+        /// Every setting of the element that the .ticx file keeps (all but its pictures), as
+        /// "name=value", colours by their ARGB value.
+        /// </summary>
+        static List<string> settingsOf(TicketElement element)
+        {
+            return typeof(TicketElement).GetProperties().Where(p => p.Name != "image" && p.Name != "rawimage").Select(p =>
+            {
+                object value = p.GetValue(element);
+                if (value is Color)
+                {
+                    value = ((Color)value).ToArgb();
+                }
+                else if (value is IEnumerable && !(value is string))
+                {
+                    value = string.Join(",", ((IEnumerable)value).Cast<object>());
+                }
+                return p.Name + "=" + Convert.ToString(value, CultureInfo.InvariantCulture);
+            }).ToList();
+        }
+
+        static Bitmap filled(Color color)
+        {
+            Bitmap picture = new Bitmap(4, 3);
+            using (Graphics g = Graphics.FromImage(picture))
+            {
+                g.Clear(color);
+            }
+            return picture;
+        }
+
         [Fact]
         public void TicxSavedAndOpenedKeepsElementsPictureAndShowsPreview()
         {
@@ -38,28 +71,31 @@ namespace Tests
             ticket.width = 300;
             ticket.height = 100;
             ticket.designDpi = 150;
-            TicketElement logo = new TicketElement("Logo");
-            logo.xpos = 10;
-            logo.ypos = 20;
-            logo.width = 40;
-            logo.height = 30;
-            logo.gradientColor1 = Color.FromArgb(255, 10, 20, 30);
-            logo.gradientdirection = LinearGradientMode.ForwardDiagonal;
-            logo.gradientFocus = 0.25f;
-            logo.textStyle = new List<FontStyle> { FontStyle.Bold, FontStyle.Italic };
-            logo.boarderSides = new List<string> { "Top" };
-            logo.roundedCorners = new List<string>();
-            logo.textRotation = RotateFlipType.Rotate90FlipNone;
-            logo.fieldBinding = "movie title";
-            logo.isIncrmental = true;
-            Bitmap picture = new Bitmap(4, 3);
-            picture.SetPixel(1, 1, Color.Red);
-            logo.rawimage = picture;
-            logo.imageFile = "logo.png";
+            // Every setting differs from a new element's, colours with and without alpha.
+            TicketElement logo = new TicketElement("Logo")
+            {
+                height = 30, width = 40, xpos = 10, ypos = 20, zorder = 2, fieldBinding = "title",
+                gradientColor1 = Color.FromArgb(128, 10, 20, 30), gradientColor2 = Color.Transparent,
+                gradientdirection = LinearGradientMode.ForwardDiagonal, gradientTransparency = 0.5f,
+                textString = "Gala", textFont = "Courier New", textSize = 9, textColor = Color.FromArgb(10, 20, 30),
+                textStyle = new List<FontStyle> { FontStyle.Bold, FontStyle.Italic }, textRotation = RotateFlipType.Rotate90FlipNone,
+                textTransparency = 0.75f, textWrap = true, textVerticalAlignment = "Top", textHorizontalAlignment = "Right",
+                colorSchemeBinding = "primary", boarderSides = new List<string> { "Top" }, boarderThickness = 5,
+                boarderColor = Color.FromArgb(64, 255, 0, 0), isIncrmental = true, roundedCorners = new List<string>(),
+                cornerRadius = 4, gradientFocus = 0.25f, gradientScale = 0.75f, imageFile = "logo.png", useImageBinding = true,
+                imageRotation = RotateFlipType.Rotate180FlipNone, imageTransparency = 0.5f, imageVerticalAlignment = "Bottom",
+                imageHorizontalAlignment = "Left"
+            };
+            Assert.Empty(settingsOf(logo).Intersect(settingsOf(new TicketElement(""))));
+            logo.rawimage = filled(Color.Red);
+            // Another picture of the same name, from another folder.
+            TicketElement otherLogo = new TicketElement(logo, "Other logo", 50, 20);
+            otherLogo.rawimage = filled(Color.Blue);
             TicketElement code = new TicketElement("Code");
             code.textString = "TICKET 42";
             code.imageFile = "QR";
             ticket.elements.Add(logo);
+            ticket.elements.Add(otherLogo);
             ticket.elements.Add(code);
             string file = Path.Combine(folder, "premiere.ticx");
 
@@ -67,21 +103,16 @@ namespace Tests
             TicketLayout opened = TicketLayout.loadFromFile(file);
 
             Assert.Equal(new object[] { "Premiere", "Box Office", 300, 100, 150 }, new object[] { opened.Name, opened.Author, opened.width, opened.height, opened.designDpi });
-            Assert.Equal(new[] { "Logo", "Code" }, opened.elements.ConvertAll(e => e.name));
-            TicketElement l = opened.elements[0];
-            Assert.Equal(new object[] { 10, 20, 40, 30, 0.25f, LinearGradientMode.ForwardDiagonal, RotateFlipType.Rotate90FlipNone, "movie title", true },
-                new object[] { l.xpos, l.ypos, l.width, l.height, l.gradientFocus, l.gradientdirection, l.textRotation, l.fieldBinding, l.isIncrmental });
-            Assert.Equal(Color.FromArgb(255, 10, 20, 30).ToArgb(), l.gradientColor1.ToArgb());
-            Assert.Equal(new List<FontStyle> { FontStyle.Bold, FontStyle.Italic }, l.textStyle);
-            Assert.Equal(new[] { "Top" }, l.boarderSides);
-            Assert.Empty(l.roundedCorners);
-            Assert.Equal("logo.png", l.imageFile);
-            Assert.Equal(Color.Red.ToArgb(), ((Bitmap)l.rawimage).GetPixel(1, 1).ToArgb());
-            Assert.NotNull(l.image);
+            Assert.Equal(new[] { "Logo", "Other logo", "Code" }, opened.elements.ConvertAll(e => e.name));
+            Assert.Equal(settingsOf(logo), settingsOf(opened.elements[0]));
+            Assert.Equal(settingsOf(otherLogo), settingsOf(opened.elements[1]));
+            Assert.Equal(Color.Red.ToArgb(), ((Bitmap)opened.elements[0].rawimage).GetPixel(1, 1).ToArgb());
+            Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)opened.elements[1].rawimage).GetPixel(1, 1).ToArgb());
+            Assert.NotNull(opened.elements[0].image);
             // The QR picture is not stored; it is made again from the element's text.
-            Assert.Equal("TICKET 42", opened.elements[1].textString);
-            Assert.NotNull(opened.elements[1].rawimage);
-            Assert.NotNull(opened.elements[1].image);
+            Assert.Equal("TICKET 42", opened.elements[2].textString);
+            Assert.NotNull(opened.elements[2].rawimage);
+            Assert.NotNull(opened.elements[2].image);
 
             // The shell's calls to 002's preview handler show the file's preview.bmp.
             TicxPreviewHandler.TicxPreviewHandler handler = new TicxPreviewHandler.TicxPreviewHandler();
@@ -128,13 +159,15 @@ namespace Tests
             settings.snapDistance = 4;
             settings.gridcolor = Color.FromArgb(12, 34, 56);
             settings.snaplinecolor = Color.FromArgb(200, 100, 0);
+            settings.snapToGrid = true;
+            settings.snapToElement = false;
             string file = Path.Combine(folder, "settings.xml");
 
             settings.save(file);
             TicketPrinter.Settings imported = TicketGenerator.importSettings(file);
 
-            Assert.Equal(new object[] { "The Rex", "7.50", "four-up.xml", false, true, 25, 1042, 4 },
-                new object[] { imported.defaultTheaterName, imported.defaultAdmissionPrice, imported.defaultPrintLayout, imported.maintainPrintAspect, imported.showGrid, imported.gridSpacing, imported.lastTicketNumber, imported.snapDistance });
+            Assert.Equal(new object[] { "The Rex", "7.50", "four-up.xml", false, true, 25, 1042, 4, true, false },
+                new object[] { imported.defaultTheaterName, imported.defaultAdmissionPrice, imported.defaultPrintLayout, imported.maintainPrintAspect, imported.showGrid, imported.gridSpacing, imported.lastTicketNumber, imported.snapDistance, imported.snapToGrid, imported.snapToElement });
             Assert.Equal(Color.FromArgb(12, 34, 56).ToArgb(), imported.gridcolor.ToArgb());
             Assert.Equal(Color.FromArgb(200, 100, 0).ToArgb(), imported.snaplinecolor.ToArgb());
         }
