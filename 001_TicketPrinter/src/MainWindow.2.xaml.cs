@@ -557,7 +557,10 @@ namespace TicketPrinter
                     // collapse finishes.
                     Dispatcher.BeginInvoke((System.Delegate)new System.Action(delegate
                     {
-                        overlayImage.Source = BitmapToImageSource(new System.Drawing.Bitmap(ticket.width, ticket.height, System.Drawing.Imaging.PixelFormat.Format32bppArgb));
+                        using (System.Drawing.Bitmap clear = new System.Drawing.Bitmap(ticket.width, ticket.height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+                        {
+                            overlayImage.Source = BitmapToImageSource(clear);
+                        }
                     }));
                 }
             }

@@ -46,7 +46,6 @@ namespace TicketPrinter
                         }));
                         break;
                     case "qr code":
-                        currentlySelectedElement.imageFile = "QR";
                         QRCoder.QRCodeGenerator _qrCode = new QRCoder.QRCodeGenerator();
                         QRCoder.QRCode qr = new QRCoder.QRCode(_qrCode.CreateQrCode(currentlySelectedElement.textString, QRCoder.QRCodeGenerator.ECCLevel.Q, false));
                         // The image is fitted to the element's current width and height on a white
@@ -54,18 +53,24 @@ namespace TicketPrinter
                         // come from GetGraphic with the same argument, so they show the same code.
                         currentlySelectedElement.image = TicketGenerator.FixedSize(qr.GetGraphic(20), currentlySelectedElement.width, currentlySelectedElement.height, md.Color.White);
                         currentlySelectedElement.rawimage = qr.GetGraphic(20);
+                        // Marked only once the picture is made, so a failure leaves the element as
+                        // it was.
+                        currentlySelectedElement.imageFile = "QR";
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             elementImagePreview.Source = (ImageSource)BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
                         }));
                         break;
                     case "linear barcode":
-                        currentlySelectedElement.imageFile = "BARCODE";
                         // Clone gives rawimage its own bitmap, separate from the one returned by
-                        // the barcode renderer. The fitted copy is made from that clone.
-                        md.Image code39bc = (md.Image)Code128Rendering.MakeBarcodeImage(currentlySelectedElement.textString, 2, true).Clone();
+                        // the barcode renderer, which is then disposed. The fitted copy is made
+                        // from that clone.
+                        md.Image rendered = Code128Rendering.MakeBarcodeImage(currentlySelectedElement.textString, 2, true);
+                        md.Image code39bc = (md.Image)rendered.Clone();
+                        rendered.Dispose();
                         currentlySelectedElement.image = TicketGenerator.FixedSize(code39bc, currentlySelectedElement.width, currentlySelectedElement.height, md.Color.White);
                         currentlySelectedElement.rawimage = code39bc;
+                        currentlySelectedElement.imageFile = "BARCODE";
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             elementImagePreview.Source = (ImageSource)BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
@@ -475,7 +480,7 @@ namespace TicketPrinter
                     {
                         if (allfields[0].Count > 1)
                         {
-                            for (int f = 1; f < allfields[0].Count; f++)
+                            for (int f = 1; f < allfields[0].Count && f < allfields[1].Count && f < allfields[2].Count; f++)
                             {
                                 customBindingField newCustom = new customBindingField();
                                 newCustom.binding = allfields[0][f];
@@ -516,14 +521,14 @@ namespace TicketPrinter
                     {
                         for (int i = 3; i < allfields.Count; i++)
                         {
-                            // Rows with only a name or only one cell are skipped. A value row with
-                            // more cells than the header rows would index past them and throw.
+                            // Rows with only a name or only one cell are skipped. Cells of a value
+                            // row past the header rows have no binding and are left out.
                             if (allfields[i].Count > 1)
                             {
                                 customBinding cb = new customBinding();
                                 cb.description = allfields[i][0];
                                 cb.fields = new List<customBindingField>();
-                                for (int a = 1; a < allfields[i].Count; a++)
+                                for (int a = 1; a < allfields[i].Count && a < allfields[0].Count && a < allfields[1].Count && a < allfields[2].Count; a++)
                                 {
                                     customBindingField cbf = new customBindingField();
                                     cbf.binding = allfields[0][a];

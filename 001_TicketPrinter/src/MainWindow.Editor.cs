@@ -80,9 +80,10 @@ namespace TicketPrinter
         private bool populateDetailsComplete = true;
 
         /// <summary>
-        /// Whether closing the image drop-down applies the chosen image.
+        /// Set when the image selection changes while the drop-down is open, so that closing it
+        /// applies the chosen image.
         /// </summary>
-        private bool handleImageSelectionChanged = true;
+        private bool handleImageSelectionChanged = false;
 
         /// <summary>
         /// Set while a slider's thumb is dragged, so that its value is applied once, on release.
@@ -97,6 +98,11 @@ namespace TicketPrinter
         /// The last rendered preview of the ticket, previewScale times the ticket's size.
         /// </summary>
         private md.Bitmap previewBitmap;
+
+        /// <summary>
+        /// Counts the refreshes, so that only the newest render's picture is shown.
+        /// </summary>
+        private int renderCount;
 
         /// <summary>
         /// The scale at which the preview is rendered.

@@ -18,15 +18,14 @@ namespace TicketPrinter
             contenttext.Text = notification;
 
             // Deferred so it runs after the caller has shown the window. Before that,
-            // PresentationSource.FromVisual gives null and ActualWidth/ActualHeight are 0.
+            // ActualWidth/ActualHeight are 0.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                // WorkArea is already in device-independent units, the units of Left and Top.
                 var desktopWorkingArea = System.Windows.SystemParameters.WorkArea;
-                var dpiMatrix = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
-                var pixelWorkingArea = dpiMatrix.Transform(new System.Windows.Point(desktopWorkingArea.Right, desktopWorkingArea.Bottom));
                 // Bottom edge of the work area, 100 units in from the right edge.
-                this.Left = pixelWorkingArea.X - this.ActualWidth - 100; 
-                this.Top = pixelWorkingArea.Y - this.ActualHeight;
+                this.Left = desktopWorkingArea.Right - this.ActualWidth - 100; 
+                this.Top = desktopWorkingArea.Bottom - this.ActualHeight;
             }));
         }
 

@@ -135,6 +135,9 @@ namespace TicketPrinter
             overlayGraphics.FillRectangle(transparantBrush, new Rectangle(0, 0, width, height));
             
             page = TicketGenerator.addOverlay(page, overlay, 0, 0);
+            overlayGraphics.Dispose();
+            transparantBrush.Dispose();
+            overlay.Dispose();
 
             if (showticket)
             {
@@ -146,7 +149,13 @@ namespace TicketPrinter
 
                     Brush gray = new SolidBrush(Color.Gray);
                     g.FillRectangle(gray, 0, 0, ticket.Width, ticket.Height);
-                    g.DrawString("Ticket", new Font("Arial", 8), new SolidBrush(Color.Black), 1, 1);
+                    using (Font font = new Font("Arial", 8))
+                    using (Brush black = new SolidBrush(Color.Black))
+                    {
+                        g.DrawString("Ticket", font, black, 1, 1);
+                    }
+                    gray.Dispose();
+                    g.Dispose();
                 }
                 else
                 {
@@ -179,6 +188,7 @@ namespace TicketPrinter
                     }
 
                     g.DrawImage(ticketPreviewImage, 0, 0, imageWidth, imageHeight);
+                    g.Dispose();
                 }
 
                 // The ticket is rotated after it is drawn. A vertical layout therefore swaps its
@@ -203,6 +213,7 @@ namespace TicketPrinter
                         page = TicketGenerator.addOverlay(page, ticket, (int)((column + this.LeftMargin) * dpi), (int)((row + this.TopMargin) * dpi));
                     }
                 }
+                ticket.Dispose();
                 
 
             }
@@ -238,10 +249,10 @@ namespace TicketPrinter
         }
 
         /// <summary>
-        /// Writes the layout as XML. The file argument is ignored and the document is saved to
-        /// this.filename, and any failure is swallowed without a message.
+        /// Writes the layout as XML to file. Returns false when the document cannot be written,
+        /// so the caller can tell the user.
         /// </summary>
-        public void saveToFile(string file)
+        public bool saveToFile(string file)
         {
             try
             {
@@ -318,11 +329,13 @@ namespace TicketPrinter
                     xCols.AppendChild(r);
                 }
 
-                doc.Save(this.filename);
+                doc.Save(file);
             }
             catch
             {
+                return false;
             }
+            return true;
 
         }
 

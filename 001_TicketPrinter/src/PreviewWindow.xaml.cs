@@ -1001,17 +1001,18 @@ namespace TicketPrinter
                                 if (cofd.ShowDialog() == CommonFileDialogResult.Ok)
                                 {
                                     // Create shell object from the selected path
-                                    ShellContainer shellObj = null;
+                                    ShellObject shellObj = null;
                                     try
                                     {
-                                        shellObj = cofd.FileAsShellObject as ShellContainer;
+                                        shellObj = cofd.FileAsShellObject;
                                     }
                                     catch
                                     {
                                         System.Windows.MessageBox.Show("Error: Could not create a ShellObject from the selected item");
                                     }
-                                    // Set path
-                                    fileDestination = (shellObj != null) ? shellObj.ParsingName : string.Empty;
+                                    // Set path: a picked file is the destination, and a picked
+                                    // folder gets the update's own file name inside it.
+                                    fileDestination = (shellObj is ShellContainer) ? System.IO.Path.Combine(shellObj.ParsingName, fileName) : (shellObj != null) ? shellObj.ParsingName : string.Empty;
                                 }
                             }
                             catch (Exception e2)
@@ -1020,7 +1021,12 @@ namespace TicketPrinter
                             }
                         }
 
-                        downloadFile(info.DownloadURL, fileDestination);
+                        // Nothing is downloaded without a destination, as when the dialog is
+                        // cancelled.
+                        if (fileDestination.Length > 0)
+                        {
+                            downloadFile(info.DownloadURL, fileDestination);
+                        }
                     }
                 }
             }
@@ -1039,13 +1045,19 @@ namespace TicketPrinter
             }
             catch
             {
+                client.Dispose();
                 System.Windows.MessageBox.Show("There was an error downloading, try again later.");
             }
         }
 
         private void UpdateDownloadCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
-            // This message is shown whenever the completed event fires.
+            ((WebClient)sender).Dispose();
+            if (e.Error != null || e.Cancelled)
+            {
+                System.Windows.MessageBox.Show("There was an error downloading, try again later.");
+                return;
+            }
             System.Windows.MessageBox.Show("The update file has been successfully downloaded. Please manually update." + Environment.NewLine + " Visit http://brabevo.com for information on the newest release." );
         }
         #endregion
@@ -1055,9 +1067,9 @@ namespace TicketPrinter
             ComboBox imageSelectionCombobox = sender as ComboBox;
             // While the drop-down is open, selection changes are left for DropDownClosed, so
             // browsing with the arrow keys does not redraw on every item.
-            handleImageSelectionChanged = !imageSelectionCombobox.IsDropDownOpen;
+            handleImageSelectionChanged = imageSelectionCombobox.IsDropDownOpen;
             // Selection changes made while the detail fields are being filled in are ignored.
-            if (populateDetailsComplete)
+            if (populateDetailsComplete && !handleImageSelectionChanged)
             {
                 HandleImageSelection();
                 refresh(true);
@@ -1071,9 +1083,8 @@ namespace TicketPrinter
                 HandleImageSelection();
                 refresh(true);
             }
-            // Reset after each close, so the next change made with the list closed is handled at
-            // once.
-            handleImageSelectionChanged = true;
+            // Reset after each close, so a close with no change made while open does nothing.
+            handleImageSelectionChanged = false;
         }
     }
 }

@@ -169,6 +169,7 @@ namespace TicketPrinter
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     PreviewImage.Source = BitmapToImageSource(layoutpreview);
+                    layoutpreview.Dispose();
                 }));
 
             }

@@ -153,17 +153,16 @@ using System.IO;
             {
                 try
                 {
-                    // Value.Value throws when a control is empty; the catch below then leaves the
-                    // remaining fields unchanged, so an empty box stops every later assignment in
-                    // this list.
-                    selectedPrintLayout.LeftMargin = (float)numericPrintMarginLeft.Value.Value;
-                    selectedPrintLayout.RightMargin = (float)numericPrintMarginRight.Value.Value;
-                    selectedPrintLayout.TopMargin = (float)numericPrintMarginTop.Value.Value;
-                    selectedPrintLayout.BottomMargin = (float)numericPrintMarginBottom.Value.Value;
-                    selectedPrintLayout.PageHeight = (float)numericPrintPageHeight.Value.Value;
-                    selectedPrintLayout.PageWidth = (float)numericPrintPageWidth.Value.Value;
-                    selectedPrintLayout.TicketHeight = (float)numericPrintTicketHeight.Value.Value;
-                    selectedPrintLayout.TicketWidth = (float)numericPrintTicketWidth.Value.Value;
+                    // An empty control keeps that field's current value, and the fields after it
+                    // are still copied.
+                    selectedPrintLayout.LeftMargin = (float)numericPrintMarginLeft.Value.GetValueOrDefault((decimal)selectedPrintLayout.LeftMargin);
+                    selectedPrintLayout.RightMargin = (float)numericPrintMarginRight.Value.GetValueOrDefault((decimal)selectedPrintLayout.RightMargin);
+                    selectedPrintLayout.TopMargin = (float)numericPrintMarginTop.Value.GetValueOrDefault((decimal)selectedPrintLayout.TopMargin);
+                    selectedPrintLayout.BottomMargin = (float)numericPrintMarginBottom.Value.GetValueOrDefault((decimal)selectedPrintLayout.BottomMargin);
+                    selectedPrintLayout.PageHeight = (float)numericPrintPageHeight.Value.GetValueOrDefault((decimal)selectedPrintLayout.PageHeight);
+                    selectedPrintLayout.PageWidth = (float)numericPrintPageWidth.Value.GetValueOrDefault((decimal)selectedPrintLayout.PageWidth);
+                    selectedPrintLayout.TicketHeight = (float)numericPrintTicketHeight.Value.GetValueOrDefault((decimal)selectedPrintLayout.TicketHeight);
+                    selectedPrintLayout.TicketWidth = (float)numericPrintTicketWidth.Value.GetValueOrDefault((decimal)selectedPrintLayout.TicketWidth);
                     switch (comboBoxPrintOrientation.SelectedIndex)
                     {
                         case 0:
@@ -183,8 +182,11 @@ using System.IO;
         {
             updateSelectedPrintLyout();
             // Shared by every numeric control, so each keystroke in any field re-renders the whole
-            // preview.
-            imagePrintPreview.Source = BitmapToImageSource((Bitmap)selectedPrintLayout.getPreviewImage(null, 110, true, settings, -1));
+            // preview; each preview bitmap is disposed once converted.
+            using (Bitmap preview = (Bitmap)selectedPrintLayout.getPreviewImage(null, 110, true, settings, -1))
+            {
+                imagePrintPreview.Source = BitmapToImageSource(preview);
+            }
         }
 
         private void NewPageLayoutButton_Click(object sender, RoutedEventArgs e)

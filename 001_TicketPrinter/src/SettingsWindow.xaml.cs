@@ -153,7 +153,8 @@ namespace TicketPrinter
         }
         /// <summary>
         /// Color schemes are rebuilt from the list box items, not from colorSchemes, so deleted
-        /// schemes are dropped and renamed ones keep their edits.
+        /// schemes are dropped and renamed ones keep their edits. When a file cannot be written
+        /// the window stays open, so the changes are not lost.
         /// </summary>
         private void ButtonSave_Click(object sender, RoutedEventArgs e)
         {
@@ -163,10 +164,13 @@ namespace TicketPrinter
             {
                 colors.Add((ColorScheme)item.Tag);
             }
-            saveColorSchemes(Path.Combine(docDir, "colors.xml"), colors);
-            saveTheaterInfo(Path.Combine(docDir, "settings.xml"), settings);
+            bool saved = saveColorSchemes(Path.Combine(docDir, "colors.xml"), colors);
+            saved = saveTheaterInfo(Path.Combine(docDir, "settings.xml"), settings) && saved;
 
-            savePageLayouts();
+            if (!savePageLayouts() || !saved)
+            {
+                return;
+            }
             DialogResult = true;
             // The association is written only when the box is checked. Unchecking it saves the
             // preference but leaves existing registry entries in place.
@@ -197,11 +201,11 @@ namespace TicketPrinter
                 //continue on
             }
             // All keys are written under the current user's Classes key, so no administrator
-            // rights are needed. The open command passes the clicked file as a quoted "%1"
-            // argument.
+            // rights are needed. The open command quotes the program's path, which may hold
+            // spaces, and passes the clicked file as a quoted "%1" argument.
             Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Classes\BrabeVoTicketMaker", "", "Ticket Layout File");
             Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Classes\BrabeVoTicketMaker", "TicketLayoutFile", "Ticket Layout File");
-            Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Classes\BrabeVoTicketMaker\shell\open\command", "", executableLocation + " \"%1\"");
+            Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Classes\BrabeVoTicketMaker\shell\open\command", "", "\"" + executableLocation + "\" \"%1\"");
             Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Classes\BrabeVoTicketMaker\DefaultIcon", "", executableLocation + "");
             Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Classes\.ticx", "", "BrabeVoTicketMaker");
             // Inform the OS that a new extension was installed and completed.  
@@ -211,23 +215,30 @@ namespace TicketPrinter
         public static extern void SHChangeNotify(uint wEventId, uint uFlags, IntPtr dwItem1, IntPtr dwItem2);
 
 
-        void savePageLayouts()
+        /// <summary>
+        /// Writes each changed layout; one that cannot be written is named in a message and false
+        /// is returned.
+        /// </summary>
+        bool savePageLayouts()
         {
+            bool saved = true;
             foreach (PageLayout layout in layouts)
             {
-                if (layout.hasChanged)
+                if (layout.hasChanged && !layout.saveToFile(layout.filename))
                 {
-                    layout.saveToFile(layout.filename);
+                    MessageBox.Show("The page layout " + layout.Name + " could not be saved.");
+                    saved = false;
                 }
             }
+            return saved;
 
         }
 
         /// <summary>
-        /// Any failure while building or writing the file is swallowed, and the existing file is
-        /// left untouched.
+        /// A failure while building or writing the file is shown in a message and false is
+        /// returned; the existing file is left untouched.
         /// </summary>
-        void saveColorSchemes(string filename, List<ColorScheme> colors)
+        bool saveColorSchemes(string filename, List<ColorScheme> colors)
         {
 
             try
@@ -292,12 +303,18 @@ namespace TicketPrinter
                 XMLDoc.Save(filename);
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show("The color schemes could not be saved. " + ex.Message);
+                return false;
             }
+            return true;
         }
-        void saveTheaterInfo(string filename, Settings setting)
+        /// <summary>
+        /// A failure, such as an empty spinner or colour picker or a file that cannot be written,
+        /// is shown in a message and false is returned.
+        /// </summary>
+        bool saveTheaterInfo(string filename, Settings setting)
         {
 
             try
@@ -352,7 +369,7 @@ namespace TicketPrinter
                 System.Xml.XmlNode TicketNumber;
                 TicketNumber = XMLDoc.CreateNode(System.Xml.XmlNodeType.Element, "TicketNumber", null);
                 // Value.Value throws when the ticket number spinner is empty. The surrounding
-                // catch then skips saving the whole settings file.
+                // catch then reports that the settings file was not saved.
                 TicketNumber.InnerText = lastTicketNumber.Value.Value.ToString();
                 XMLDescriptor.AppendChild(TicketNumber);
 
@@ -449,9 +466,12 @@ namespace TicketPrinter
 
                 XMLDoc.Save(filename);
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("The settings could not be saved. " + ex.Message);
+                return false;
             }
+            return true;
 
         }
         /// <summary>
@@ -812,14 +832,18 @@ namespace TicketPrinter
 
         /// <summary>
         /// A 1x1 placeholder bitmap is returned when the file does not exist, so callers always get
-        /// an image.
+        /// an image. A file is copied and closed at once, so it is not kept locked.
         /// </summary>
         System.Drawing.Image getImage(string filename)
         {
             System.Drawing.Image i = new System.Drawing.Bitmap(1, 1);
             if (File.Exists(filename))
             {
-                i = System.Drawing.Image.FromFile(filename);
+                i.Dispose();
+                using (System.Drawing.Image file = System.Drawing.Image.FromFile(filename))
+                {
+                    i = new System.Drawing.Bitmap(file);
+                }
             }
             return i;
         }
@@ -840,8 +864,9 @@ namespace TicketPrinter
         private void textBoxDefaultAudioImage_TextChanged(object sender, TextChangedEventArgs e)
         {
             // The text is tried first as a full path and then as a file name inside the bundled
-            // Audio logo folder. This lets settings store either form.
-            string audio = Path.Combine(new string[] { Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Images", "Themes", "Default", "Logos", "Audio", textBoxDefaultAudioImage.Text });
+            // Audio logo folder. This lets settings store either form. Text that cannot be part of
+            // a path, such as a pasted path in quotes, is not looked for in the folder.
+            string audio = Path.Combine(new string[] { Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Images", "Themes", "Default", "Logos", "Audio", textBoxDefaultAudioImage.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0 ? textBoxDefaultAudioImage.Text : "" });
             settings.defaultAudioImage = textBoxDefaultAudioImage.Text;
             if (File.Exists(textBoxDefaultAudioImage.Text))
             {
@@ -860,7 +885,7 @@ namespace TicketPrinter
         private void textBoxDefaultVideoImage_TextChanged(object sender, TextChangedEventArgs e)
         {
             // The same lookup is used as for audio, but with the Resolution logo folder.
-            string video = Path.Combine(new string[] { Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Images", "Themes", "Default", "Logos", "Resolution", textBoxDefaultVideoImage.Text });
+            string video = Path.Combine(new string[] { Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Images", "Themes", "Default", "Logos", "Resolution", textBoxDefaultVideoImage.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0 ? textBoxDefaultVideoImage.Text : "" });
             settings.defaultResolutionImage = textBoxDefaultVideoImage.Text;
             if (File.Exists(textBoxDefaultVideoImage.Text))
             {
@@ -879,7 +904,7 @@ namespace TicketPrinter
         private void textBoxDefaultSourceImage_TextChanged(object sender, TextChangedEventArgs e)
         {
             // The same lookup is used as for audio, but with the Source logo folder.
-            string source = Path.Combine(new string[] { Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Images", "Themes", "Default", "Logos", "Source", textBoxDefaultSourceImage.Text });
+            string source = Path.Combine(new string[] { Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Images", "Themes", "Default", "Logos", "Source", textBoxDefaultSourceImage.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0 ? textBoxDefaultSourceImage.Text : "" });
 
             settings.defaultSourceImage = textBoxDefaultSourceImage.Text;
             if (File.Exists(textBoxDefaultSourceImage.Text))
@@ -1152,6 +1177,11 @@ namespace TicketPrinter
 
         private void DeletePageLayoutButton_Click(object sender, RoutedEventArgs e)
         {
+            // After a delete the rebuilt list may have no selection.
+            if (pageLayoutListBox.SelectedItem == null)
+            {
+                return;
+            }
             if(MessageBox.Show("Are you sure you want to delete "+((Img)pageLayoutListBox.SelectedItem).layout.Name + " ?","", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.OK)
             {
                 for (int i = 0; i < pageLayoutListBox.Items.Count; i++)
@@ -1175,6 +1205,11 @@ namespace TicketPrinter
 
         private void CopyPageLayoutButton_Click(object sender, RoutedEventArgs e)
         {
+            // After a delete the rebuilt list may have no selection.
+            if (pageLayoutListBox.SelectedItem == null)
+            {
+                return;
+            }
             // The copy gets a new GUID file name and is editable even when the source was
             // read-only. It is not marked as changed here, so it is written only after an edit
             // sets hasChanged.
@@ -1192,6 +1227,11 @@ namespace TicketPrinter
 
         private void buttonSetDefaultPageLayout_Click(object sender, RoutedEventArgs e)
         {
+            // After a delete the rebuilt list may have no selection.
+            if (pageLayoutListBox.SelectedItem == null)
+            {
+                return;
+            }
             // The default is stored as the layout's file name. The list is then rebuilt so the
             // "(Default)" label moves to this layout.
             defaultPageLayout = ((Img)pageLayoutListBox.SelectedItem).layout.filename;

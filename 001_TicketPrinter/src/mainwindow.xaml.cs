@@ -73,8 +73,11 @@ namespace TicketPrinter
                 }
                 firstundo = true;
                 // Rendering runs on a separate thread so the window stays responsive. Each refresh
-                // starts its own thread; quick edits' renders take turns on renderLock.
-                Thread t1 = new Thread(refreshAction);
+                // starts its own thread on its own copy of the ticket, so later edits cannot change
+                // it mid-render; quick edits' renders take turns on renderLock.
+                TicketLayout snapshot = new TicketLayout(ticket);
+                int render = ++renderCount;
+                Thread t1 = new Thread(() => refreshAction(snapshot, render));
 
                 t1.Start();
             }
@@ -110,19 +113,20 @@ namespace TicketPrinter
 
         /// <summary>
         /// Runs off the UI thread. Only the createTicket call happens here, under renderLock, and
-        /// every control update is queued to the Dispatcher.
+        /// every control update is queued to the Dispatcher. The picture of a render that a later
+        /// refresh has overtaken (render is no longer renderCount) is not shown.
         /// </summary>
-        private void refreshAction()
+        private void refreshAction(TicketLayout snapshot, int render)
         {
             this.Dispatcher.BeginInvoke(new Action(() => { this.showProgress("Rendering Ticket, please wait."); }));
             Bitmap newPreview;
             lock (renderLock)
             {
-                newPreview = (Bitmap)TicketGenerator.createTicket(this.ticket, this.previewScale, this.activeLayers);
+                newPreview = (Bitmap)TicketGenerator.createTicket(snapshot, this.previewScale, this.activeLayers);
             }
             // Dispatcher items queued at the same priority run in order, so previewBitmap is
             // assigned before the next item reads it for the image source.
-            this.Dispatcher.BeginInvoke(new Action(() => { this.previewBitmap = newPreview; }));
+            this.Dispatcher.BeginInvoke(new Action(() => { if (render == renderCount) this.previewBitmap = newPreview; }));
             this.Dispatcher.BeginInvoke(new Action(() => { this.ticketImage.Source = BitmapToImageSource(this.previewBitmap); }));
             this.Dispatcher.BeginInvoke(new Action(() => { this.populateElementsList(); }));
             // Clearing the status is queued last, so the message stays up until the image and the
@@ -633,6 +637,8 @@ namespace TicketPrinter
                     System.Windows.Forms.PrintPreviewDialog printPreviewDialog = new System.Windows.Forms.PrintPreviewDialog();
                     printPreviewDialog.Document = printDocument;
                     int num2 = (int)printPreviewDialog.ShowDialog();
+                    printPreviewDialog.Dispose();
+                    printDocument.Dispose();
                 }
             }
         }
@@ -812,7 +818,7 @@ namespace TicketPrinter
                     TicketElement hit = this.hitTest(e.GetPosition((IInputElement)this.overlayImage).X, e.GetPosition((IInputElement)this.overlayImage).Y);
                     foreach (System.Windows.Controls.ListBoxItem item in this.ticketElementsListBox.Items)
                     {
-                        if (((TicketElement)item.Tag).name == hit.name && ((TicketElement)item.Tag).xpos == hit.xpos && (((TicketElement)item.Tag).ypos == hit.ypos && ((TicketElement)item.Tag).width == hit.width) && ((TicketElement)item.Tag).height == hit.height)
+                        if (hit != null && ((TicketElement)item.Tag).name == hit.name && ((TicketElement)item.Tag).xpos == hit.xpos && (((TicketElement)item.Tag).ypos == hit.ypos && ((TicketElement)item.Tag).width == hit.width) && ((TicketElement)item.Tag).height == hit.height)
                         {
                             this.ticketElementsListBox.SelectedItem = (object)item;
                             this.currentlySelectedElement = (TicketElement)((System.Windows.Controls.ListBoxItem)this.ticketElementsListBox.SelectedItem).Tag;

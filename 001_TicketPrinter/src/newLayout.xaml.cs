@@ -41,9 +41,13 @@ namespace TicketPrinter
 
         public void okButton_Click(object sender, RoutedEventArgs e)
         {
+            // OK is refused, with a message, until all numeric fields hold a value.
+            if (heightUpDown.Value == null || widthUpDown.Value == null || dpiUpDown.Value == null)
+            {
+                MessageBox.Show("Please enter the height, width and DPI.");
+                return;
+            }
             ticket.Author = authorTextBox.Text;
-            // Value.Value throws if any box is empty, so OK fails until all numeric fields hold a
-            // value.
             ticket.height = heightUpDown.Value.Value;
             ticket.width = widthUpDown.Value.Value;
             ticket.Name = nameTextBox.Text;
@@ -111,9 +115,15 @@ namespace TicketPrinter
             {
                 this.dpi = this.dpiUpDown.Value.Value;
                 // Keeps the inch sizes and rescales the pixel counts, e.g. 2 in goes from 800 px
-                // to 600 px at 300 dpi. An empty inch box throws.
-                this.widthUpDown.Value = (int)Math.Round(this.numericWidth_Inches.Value.Value * dpi);
-                this.heightUpDown.Value = (int)Math.Round(this.numericHeight_Inches.Value.Value * dpi);
+                // to 600 px at 300 dpi. An empty inch box stays empty.
+                if (this.numericWidth_Inches.Value != null)
+                {
+                    this.widthUpDown.Value = (int)Math.Round(this.numericWidth_Inches.Value.Value * dpi);
+                }
+                if (this.numericHeight_Inches.Value != null)
+                {
+                    this.heightUpDown.Value = (int)Math.Round(this.numericHeight_Inches.Value.Value * dpi);
+                }
             }
         }
 

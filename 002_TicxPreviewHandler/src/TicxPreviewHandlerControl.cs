@@ -50,8 +50,14 @@ namespace TicxPreviewHandler
                             try
                             {
                                 foundImage = true;
+                                // The picture it replaces is released first.
+                                createImage.Dispose();
                                 // Copied so the picture is decoded now and outlives the archive's stream.
-                                createImage = new Bitmap(new Bitmap(entry.Open()));
+                                using (System.IO.Stream stream = entry.Open())
+                                using (Bitmap decoded = new Bitmap(stream))
+                                {
+                                    createImage = new Bitmap(decoded);
+                                }
                             }
                             catch
                             {
@@ -59,9 +65,14 @@ namespace TicxPreviewHandler
                                 // white 1024 by 1024 placeholder with a note in the top-left
                                 // corner.
                                 createImage = new Bitmap(1024, 1024);
-                                Graphics g = Graphics.FromImage(createImage);
-                                g.FillRectangle(new SolidBrush(Color.White),new Rectangle(0, 0, 1024,1024));
-                                g.DrawString("No preview.bmp Image", new Font("Arial", 9, FontStyle.Regular), new SolidBrush(Color.Black), 0, 0);
+                                using (Graphics g = Graphics.FromImage(createImage))
+                                using (SolidBrush white = new SolidBrush(Color.White))
+                                using (SolidBrush black = new SolidBrush(Color.Black))
+                                using (Font font = new Font("Arial", 9, FontStyle.Regular))
+                                {
+                                    g.FillRectangle(white, new Rectangle(0, 0, 1024, 1024));
+                                    g.DrawString("No preview.bmp Image", font, black, 0, 0);
+                                }
                             }
                         }
                     }
@@ -78,8 +89,11 @@ namespace TicxPreviewHandler
                     newPictureBox.Width = panelImages.Width;
                     newPictureBox.Height = panelImages.Height;
                     // The panel's background image is what appears; its Zoom layout fits the
-                    // picture to the pane while keeping its proportions.
+                    // picture to the pane while keeping its proportions. The picture of an
+                    // earlier preview is released once replaced.
+                    System.Drawing.Image earlier = panelImages.BackgroundImage;
                     panelImages.BackgroundImage = createImage;
+                    earlier?.Dispose();
                 }
                 
             }

@@ -234,6 +234,18 @@ namespace Tests
         }
 
         [Fact]
+        public void PageLayoutSavesToTheGivenPathAndReportsAFailure()
+        {
+            PageLayout layout = new PageLayout();
+            layout.Name = "Elsewhere";
+            string file = Path.Combine(folder, "given.xml");
+
+            Assert.True(layout.saveToFile(file));
+            Assert.Equal("Elsewhere", PageLayout.loadFromFile(file).Name);
+            Assert.False(layout.saveToFile(Path.Combine(folder, "missing", "layout.xml")));
+        }
+
+        [Fact]
         public void ImportPageLayoutsMarksReadOnlyAndMissingFolderGivesNone()
         {
             string layouts = Path.Combine(folder, "PageLayouts");
