@@ -244,7 +244,7 @@ namespace TicketPrinter
 
         private void numericLayer_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (currentlySelectedElement != null && currentlySelectedElement.zorder != numericLayer.Value.Value)
+            if (currentlySelectedElement != null && numericLayer.Value.HasValue && currentlySelectedElement.zorder != numericLayer.Value.Value)
             {
                 // The layer list is rebuilt before the redraw, so a z-order that is new to this
                 // ticket appears in the layer checkboxes.
@@ -624,9 +624,8 @@ namespace TicketPrinter
 
         private void updateElementBoarderThickness()
         {
-            // The spinner value is read as .Value, so an empty spinner throws here. An unchanged
-            // thickness causes no redraw.
-            if (currentlySelectedElement != null && currentlySelectedElement.boarderThickness != boarderThicknessUpDown.Value.Value)
+            // An empty spinner or an unchanged thickness causes no redraw.
+            if (currentlySelectedElement != null && boarderThicknessUpDown.Value.HasValue && currentlySelectedElement.boarderThickness != boarderThicknessUpDown.Value.Value)
             {
                 currentlySelectedElement.boarderThickness = boarderThicknessUpDown.Value.Value;
                 refresh(true);
@@ -646,9 +645,8 @@ namespace TicketPrinter
 
         private void updateElementFontSize()
         {
-            // The nullable value is compared directly, so an empty spinner counts as a change and
-            // then throws at .Value.
-            if (currentlySelectedElement != null && currentlySelectedElement.textSize != numericFontSize.Value)
+            // An empty spinner changes nothing.
+            if (currentlySelectedElement != null && numericFontSize.Value.HasValue && currentlySelectedElement.textSize != numericFontSize.Value)
             {
                 currentlySelectedElement.textSize = numericFontSize.Value.Value;
                 refresh(true);

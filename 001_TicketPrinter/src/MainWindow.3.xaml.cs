@@ -196,9 +196,9 @@ namespace TicketPrinter
         {
             if (currentlySelectedElement != null)
             {
-                // Numeric boxes must hold a value: Value.Value throws on an empty box. Refresh and
-                // re-identification run only on a real change.
-                if (currentlySelectedElement.height != numericHeight.Value.Value)
+                // An empty box changes nothing. Refresh and re-identification run only on a real
+                // change.
+                if (numericHeight.Value.HasValue && currentlySelectedElement.height != numericHeight.Value.Value)
                 {
                     currentlySelectedElement.height = numericHeight.Value.Value;
                     refresh(true);
@@ -208,13 +208,13 @@ namespace TicketPrinter
         }
 
         /// <summary>
-        /// Same rule as the height apply: an empty box throws, and unchanged widths do nothing.
+        /// Same rule as the height apply: an empty box and unchanged widths do nothing.
         /// </summary>
         private void buttonApply_Copy5_Click(object sender, RoutedEventArgs e)
         {
             if (currentlySelectedElement != null)
             {
-                if (currentlySelectedElement.width != numericWidth.Value.Value)
+                if (numericWidth.Value.HasValue && currentlySelectedElement.width != numericWidth.Value.Value)
                 {
 
                     currentlySelectedElement.width = numericWidth.Value.Value;
@@ -231,7 +231,7 @@ namespace TicketPrinter
         {
             if (currentlySelectedElement != null)
             {
-                if (currentlySelectedElement.xpos != numericXpos.Value.Value)
+                if (numericXpos.Value.HasValue && currentlySelectedElement.xpos != numericXpos.Value.Value)
                 {
                     currentlySelectedElement.xpos = numericXpos.Value.Value;
                     refresh(true);
@@ -248,7 +248,7 @@ namespace TicketPrinter
         {
             if (currentlySelectedElement != null)
             {
-                if (currentlySelectedElement.ypos != numericYpos.Value.Value)
+                if (numericYpos.Value.HasValue && currentlySelectedElement.ypos != numericYpos.Value.Value)
                 {
                     currentlySelectedElement.ypos = numericYpos.Value.Value;
                     refresh(true);
@@ -302,12 +302,16 @@ namespace TicketPrinter
 
         /// <summary>
         /// The list order of ticket.elements is the stacking order, so moving the element in the
-        /// list changes what it draws over. A selected element is required, because IndexOf returns
-        /// -1 without one and the indexer then throws.
+        /// list changes what it draws over. Without a selected element (IndexOf gives -1) or with
+        /// an empty box, nothing moves.
         /// </summary>
         private void numericZorder_LostFocus(object sender, RoutedEventArgs e)
         {
             int index = ticket.elements.IndexOf(currentlySelectedElement);
+            if (index < 0 || !numericZorder.Value.HasValue)
+            {
+                return;
+            }
 
             TicketElement t = ticket.elements[index];
             // The element is removed before the target is checked, so Count is one less here. A
@@ -362,7 +366,7 @@ namespace TicketPrinter
         {
             if (currentlySelectedElement != null)
             {
-                if (currentlySelectedElement.cornerRadius != numericCornerRadius.Value.Value)
+                if (numericCornerRadius.Value.HasValue && currentlySelectedElement.cornerRadius != numericCornerRadius.Value.Value)
                 {
                     currentlySelectedElement.cornerRadius = numericCornerRadius.Value.Value;
                     // Any radius above zero calls checkallboarders(false) before the redraw.
