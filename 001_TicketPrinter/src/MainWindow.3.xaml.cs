@@ -62,12 +62,9 @@ namespace TicketPrinter
                         }));
                         break;
                     case "linear barcode":
-                        // Clone gives rawimage its own bitmap, separate from the one returned by
-                        // the barcode renderer, which is then disposed. The fitted copy is made
-                        // from that clone.
-                        md.Image rendered = Code128Rendering.MakeBarcodeImage(currentlySelectedElement.textString, 2, true);
-                        md.Image code39bc = (md.Image)rendered.Clone();
-                        rendered.Dispose();
+                        // The renderer makes a new bitmap on each call, which rawimage keeps. The
+                        // fitted copy is made from it.
+                        md.Image code39bc = Code128Rendering.MakeBarcodeImage(currentlySelectedElement.textString, 2, true);
                         currentlySelectedElement.image = TicketGenerator.FixedSize(code39bc, currentlySelectedElement.width, currentlySelectedElement.height, md.Color.White);
                         currentlySelectedElement.rawimage = code39bc;
                         currentlySelectedElement.imageFile = "BARCODE";
