@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using System.Windows;
@@ -19,15 +17,12 @@ using System.Threading;
 using System.Windows.Threading;
 using System.Drawing.Printing;
 using System.Printing;
-using System;
 using System.Windows.Forms;
-using System.Drawing;
 using Registration;
 using Microsoft.WindowsAPICodePack.Shell;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using CommandLine;
 using System.Windows.Controls.Primitives;
-using System.Linq;
 
 namespace TicketPrinter
 {
@@ -142,13 +137,12 @@ namespace TicketPrinter
 
         private void Button_Click_3(object sender, RoutedEventArgs e)
         {
-            string str1 = "";
-            string str2 = "donate@cinema-tickets.example";
-            string str3 = "TicketMaker";
-            string str4 = "US";
-            string str8 = "USD";
-            str1 = str1 + "https://www.paypal.com/cgi-bin/webscr?cmd=_donations&business=" + str2 + "&lc=" + str4 + "&item_name=" + str3 + "&currency_code=" + str8 + "&bn=PP%2dDonationsBF";
-            System.Diagnostics.Process.Start(str1);
+            string business = "donate@cinema-tickets.example";
+            string itemName = "TicketMaker";
+            string language = "US";
+            string currency = "USD";
+            string url = "https://www.paypal.com/cgi-bin/webscr?cmd=_donations&business=" + business + "&lc=" + language + "&item_name=" + itemName + "&currency_code=" + currency + "&bn=PP%2dDonationsBF";
+            System.Diagnostics.Process.Start(url);
         }
 
         private void Window_Initialized(object sender, EventArgs e)
@@ -199,13 +193,13 @@ namespace TicketPrinter
 
             try
             {
-                mouseDownX = e.GetPosition((IInputElement)this.overlayImage).X;
-                mouseDownY = e.GetPosition((IInputElement)this.overlayImage).Y;
+                mouseDownX = e.GetPosition(this.overlayImage).X;
+                mouseDownY = e.GetPosition(this.overlayImage).Y;
 
                 // The resize edge is tested against the element that was selected before this
                 // click, before the hit test changes the selection.
                 mouseFunction = this.edgeDetect(currentlySelectedElement, mouseDownX, mouseDownY);
-                TicketElement hit = this.hitTest(e.GetPosition((IInputElement)this.overlayImage).X, e.GetPosition((IInputElement)this.overlayImage).Y);
+                TicketElement hit = this.hitTest(e.GetPosition(this.overlayImage).X, e.GetPosition(this.overlayImage).Y);
                 // The list item is found by matching name and geometry, not by reference. If
                 // nothing was hit, hit is null, the comparison throws, and the exception is
                 // swallowed, so the selection stays as it was.
@@ -254,18 +248,18 @@ namespace TicketPrinter
                 // it.
                 if (mouseFunction != MainWindow.mouseMoveFunction.resizeTop && mouseFunction != MainWindow.mouseMoveFunction.resizeBottom)
                 {
-                    foreach (int num in AlignmentGrid.vertical)
+                    foreach (int line in AlignmentGrid.vertical)
                     {
-                        if (leftEdge && (double)(num + snapDistance) > (double)element.xpos + x && (double)(num - snapDistance) < (double)element.xpos + x)
+                        if (leftEdge && line + snapDistance > element.xpos + x && line - snapDistance < element.xpos + x)
                         {
-                            snapToPoint.X = (double)num;
-                            Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
+                            snapToPoint.X = line;
+                            Console.WriteLine("SNAP LEFT EDGE TO x: " + snapToPoint.X);
                             result.snapLeft = true;
                         }
-                        else if (rightEdge && (double)(num + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(num - snapDistance) < (double)element.xpos + (double)element.width + x)
+                        else if (rightEdge && line + snapDistance > element.xpos + element.width + x && line - snapDistance < element.xpos + element.width + x)
                         {
-                            snapToPoint.X = (double)(num - element.width);
-                            Console.WriteLine("SNAP RIGHT EDGE TO x: " + (object)snapToPoint.X);
+                            snapToPoint.X = line - element.width;
+                            Console.WriteLine("SNAP RIGHT EDGE TO x: " + snapToPoint.X);
                             result.snapRight = true;
                         }
                     }
@@ -273,18 +267,18 @@ namespace TicketPrinter
                 // Likewise, a left or right resize must not move Y.
                 if (mouseFunction != MainWindow.mouseMoveFunction.resizeLeft && mouseFunction != MainWindow.mouseMoveFunction.resizeRight)
                 {
-                    foreach (int num in AlignmentGrid.horizontal)
+                    foreach (int line in AlignmentGrid.horizontal)
                     {
-                        if (topEdge && (double)(num + snapDistance) > (double)element.ypos + y && (double)(num - snapDistance) < (double)element.ypos + y)
+                        if (topEdge && line + snapDistance > element.ypos + y && line - snapDistance < element.ypos + y)
                         {
-                            snapToPoint.Y = (double)num;
-                            Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
+                            snapToPoint.Y = line;
+                            Console.WriteLine("SNAP TOP EDGE TO y: " + snapToPoint.Y);
                             result.snapTop = true;
                         }
-                        else if (bottomEdge && (double)(num + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(num - snapDistance) < (double)element.ypos + (double)element.height + y)
+                        else if (bottomEdge && line + snapDistance > element.ypos + element.height + y && line - snapDistance < element.ypos + element.height + y)
                         {
-                            snapToPoint.Y = (double)(num - element.height);
-                            Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
+                            snapToPoint.Y = line - element.height;
+                            Console.WriteLine("SNAP BOTTOM EDGE TO y: " + snapToPoint.Y);
                             result.snapBottom = true;
                         }
                     }
@@ -294,64 +288,64 @@ namespace TicketPrinter
             {
                 // Only elements on active layers count, and the dragged element is skipped by
                 // name. Any other element with the same name is skipped too.
-                foreach (TicketElement element1 in this.ticket.elements)
+                foreach (TicketElement other in this.ticket.elements)
                 {
-                    if (this.activeLayers.Contains(element1.zorder) && element1.name != element.name)
+                    if (this.activeLayers.Contains(other.zorder) && other.name != element.name)
                     {
                         // For each element, in order, the checks are: the left edge against its
                         // right edge, the right edge against its left edge, left to left, then
                         // right to right. Only the first match in that order applies.
                         if (this.mouseFunction != MainWindow.mouseMoveFunction.resizeTop && this.mouseFunction != MainWindow.mouseMoveFunction.resizeBottom)
                         {
-                            if (leftEdge && (double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + x)
+                            if (leftEdge && other.xpos + other.width + snapDistance > element.xpos + x && other.xpos + other.width - snapDistance < element.xpos + x)
                             {
-                                snapToPoint.X = (double)(element1.xpos + element1.width);
-                                Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
+                                snapToPoint.X = other.xpos + other.width;
+                                Console.WriteLine("SNAP LEFT EDGE TO x: " + snapToPoint.X);
                                 result.snapLeft = true;
                             }
-                            else if (rightEdge && (double)(element1.xpos + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + (double)element.width + x)
+                            else if (rightEdge && other.xpos + snapDistance > element.xpos + element.width + x && other.xpos - snapDistance < element.xpos + element.width + x)
                             {
-                                snapToPoint.X = (double)(element1.xpos - element.width);
-                                Console.WriteLine("SNAP RIGHT EDGE TO x: " + (object)(snapToPoint.X + element.width));
+                                snapToPoint.X = other.xpos - element.width;
+                                Console.WriteLine("SNAP RIGHT EDGE TO x: " + (snapToPoint.X + element.width));
                                 result.snapRight = true;
                             }
-                            else if (leftEdge && (double)(element1.xpos + snapDistance) > (double)element.xpos + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + x)
+                            else if (leftEdge && other.xpos + snapDistance > element.xpos + x && other.xpos - snapDistance < element.xpos + x)
                             {
-                                snapToPoint.X = (double)element1.xpos;
-                                Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
+                                snapToPoint.X = other.xpos;
+                                Console.WriteLine("SNAP LEFT EDGE TO x: " + snapToPoint.X);
                                 result.snapLeft = true;
                             }
-                            else if (rightEdge && (double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + (double)element.width + x)
+                            else if (rightEdge && other.xpos + other.width + snapDistance > element.xpos + element.width + x && other.xpos + other.width - snapDistance < element.xpos + element.width + x)
                             {
-                                snapToPoint.X = (double)(element1.xpos + element1.width - element.width);
-                                Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
+                                snapToPoint.X = other.xpos + other.width - element.width;
+                                Console.WriteLine("SNAP LEFT EDGE TO x: " + snapToPoint.X);
                                 result.snapRight = true;
                             }
                         }
                         if (this.mouseFunction != MainWindow.mouseMoveFunction.resizeLeft && this.mouseFunction != MainWindow.mouseMoveFunction.resizeRight)
                         {
-                            if (topEdge && (double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + y)
+                            if (topEdge && other.ypos + other.height + snapDistance > element.ypos + y && other.ypos + other.height - snapDistance < element.ypos + y)
                             {
-                                snapToPoint.Y = (double)(element1.ypos + element1.height);
-                                Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
+                                snapToPoint.Y = other.ypos + other.height;
+                                Console.WriteLine("SNAP TOP EDGE TO y: " + snapToPoint.Y);
                                 result.snapTop = true;
                             }
-                            else if (bottomEdge && (double)(element1.ypos + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + (double)element.height + y)
+                            else if (bottomEdge && other.ypos + snapDistance > element.ypos + element.height + y && other.ypos - snapDistance < element.ypos + element.height + y)
                             {
-                                snapToPoint.Y = (double)(element1.ypos - element.height);
-                                Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
+                                snapToPoint.Y = other.ypos - element.height;
+                                Console.WriteLine("SNAP BOTTOM EDGE TO y: " + snapToPoint.Y);
                                 result.snapBottom = true;
                             }
-                            else if (topEdge && (double)(element1.ypos + snapDistance) > (double)element.ypos + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + y)
+                            else if (topEdge && other.ypos + snapDistance > element.ypos + y && other.ypos - snapDistance < element.ypos + y)
                             {
-                                snapToPoint.Y = (double)element1.ypos;
-                                Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
+                                snapToPoint.Y = other.ypos;
+                                Console.WriteLine("SNAP TOP EDGE TO y: " + snapToPoint.Y);
                                 result.snapTop = true;
                             }
-                            else if (bottomEdge && (double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + (double)element.height + y)
+                            else if (bottomEdge && other.ypos + other.height + snapDistance > element.ypos + element.height + y && other.ypos + other.height - snapDistance < element.ypos + element.height + y)
                             {
-                                snapToPoint.Y = (double)(element1.ypos + element1.height - element.height);
-                                Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
+                                snapToPoint.Y = other.ypos + other.height - element.height;
+                                Console.WriteLine("SNAP BOTTOM EDGE TO y: " + snapToPoint.Y);
                                 result.snapBottom = true;
                             }
                         }
@@ -374,56 +368,56 @@ namespace TicketPrinter
             snapResult result = new snapResult();
             System.Windows.Point snapToPoint = new System.Windows.Point(-1.0, -1.0);
             int snapDistance = 20;
-            foreach (TicketElement element1 in this.ticket.elements)
+            foreach (TicketElement other in this.ticket.elements)
             {
-                if (this.activeLayers.Contains(element1.zorder) && element1.name != element.name)
+                if (this.activeLayers.Contains(other.zorder) && other.name != element.name)
                 {
-                    if ((double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + x)
+                    if (other.xpos + other.width + snapDistance > element.xpos + x && other.xpos + other.width - snapDistance < element.xpos + x)
                     {
-                        snapToPoint.X = (double)(element1.xpos + element1.width + 1);
-                        Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
+                        snapToPoint.X = other.xpos + other.width + 1;
+                        Console.WriteLine("SNAP LEFT EDGE TO x: " + snapToPoint.X);
                         result.snapLeft = true;
                     }
-                    else if ((double)(element1.xpos + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + (double)element.width + x)
+                    else if (other.xpos + snapDistance > element.xpos + element.width + x && other.xpos - snapDistance < element.xpos + element.width + x)
                     {
-                        snapToPoint.X = (double)(element1.xpos - element.width - 1);
-                        Console.WriteLine("SNAP RIGHT EDGE TO x: " + (object)(snapToPoint.X + element.width));
+                        snapToPoint.X = other.xpos - element.width - 1;
+                        Console.WriteLine("SNAP RIGHT EDGE TO x: " + (snapToPoint.X + element.width));
                         result.snapRight = true;
                     }
-                    else if ((double)(element1.xpos + snapDistance) > (double)element.xpos + x && (double)(element1.xpos - snapDistance) < (double)element.xpos + x)
+                    else if (other.xpos + snapDistance > element.xpos + x && other.xpos - snapDistance < element.xpos + x)
                     {
-                        snapToPoint.X = (double)element1.xpos;
-                        Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
+                        snapToPoint.X = other.xpos;
+                        Console.WriteLine("SNAP LEFT EDGE TO x: " + snapToPoint.X);
                         result.snapLeft = true;
                     }
-                    else if ((double)(element1.xpos + element1.width + snapDistance) > (double)element.xpos + (double)element.width + x && (double)(element1.xpos + element1.width - snapDistance) < (double)element.xpos + (double)element.width + x)
+                    else if (other.xpos + other.width + snapDistance > element.xpos + element.width + x && other.xpos + other.width - snapDistance < element.xpos + element.width + x)
                     {
-                        snapToPoint.X = (double)(element1.xpos + element1.width - element.width);
-                        Console.WriteLine("SNAP LEFT EDGE TO x: " + (object)snapToPoint.X);
+                        snapToPoint.X = other.xpos + other.width - element.width;
+                        Console.WriteLine("SNAP LEFT EDGE TO x: " + snapToPoint.X);
                         result.snapRight = true;
                     }
-                    if ((double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + y)
+                    if (other.ypos + other.height + snapDistance > element.ypos + y && other.ypos + other.height - snapDistance < element.ypos + y)
                     {
-                        snapToPoint.Y = (double)(element1.ypos + element1.height + 1);
-                        Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
+                        snapToPoint.Y = other.ypos + other.height + 1;
+                        Console.WriteLine("SNAP TOP EDGE TO y: " + snapToPoint.Y);
                         result.snapTop = true;
                     }
-                    else if ((double)(element1.ypos + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + (double)element.height + y)
+                    else if (other.ypos + snapDistance > element.ypos + element.height + y && other.ypos - snapDistance < element.ypos + element.height + y)
                     {
-                        snapToPoint.Y = (double)(element1.ypos - element.height - 1);
-                        Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
+                        snapToPoint.Y = other.ypos - element.height - 1;
+                        Console.WriteLine("SNAP BOTTOM EDGE TO y: " + snapToPoint.Y);
                         result.snapBottom = true;
                     }
-                    else if ((double)(element1.ypos + snapDistance) > (double)element.ypos + y && (double)(element1.ypos - snapDistance) < (double)element.ypos + y)
+                    else if (other.ypos + snapDistance > element.ypos + y && other.ypos - snapDistance < element.ypos + y)
                     {
-                        snapToPoint.Y = (double)element1.ypos;
-                        Console.WriteLine("SNAP TOP EDGE TO y: " + (object)snapToPoint.Y);
+                        snapToPoint.Y = other.ypos;
+                        Console.WriteLine("SNAP TOP EDGE TO y: " + snapToPoint.Y);
                         result.snapTop = true;
                     }
-                    else if ((double)(element1.ypos + element1.height + snapDistance) > (double)element.ypos + (double)element.height + y && (double)(element1.ypos + element1.height - snapDistance) < (double)element.ypos + (double)element.height + y)
+                    else if (other.ypos + other.height + snapDistance > element.ypos + element.height + y && other.ypos + other.height - snapDistance < element.ypos + element.height + y)
                     {
-                        snapToPoint.Y = (double)(element1.ypos + element1.height - element.height);
-                        Console.WriteLine("SNAP BOTTOM EDGE TO y: " + (object)snapToPoint.Y);
+                        snapToPoint.Y = other.ypos + other.height - element.height;
+                        Console.WriteLine("SNAP BOTTOM EDGE TO y: " + snapToPoint.Y);
                         result.snapBottom = true;
                     }
                 }
@@ -443,28 +437,28 @@ namespace TicketPrinter
         private MainWindow.mouseMoveFunction edgeDetect(TicketElement e, double x, double y)
         {
             MainWindow.mouseMoveFunction mouseMoveFunction = MainWindow.mouseMoveFunction.none;
-            float num1 = (float)this.ticket.width / (float)this.overlayImage.ActualWidth;
-            float num2 = (float)this.ticket.height / (float)this.overlayImage.ActualHeight;
-            float val1 = Math.Max(num1, num2);
+            float scaleX = (float)this.ticket.width / (float)this.overlayImage.ActualWidth;
+            float scaleY = (float)this.ticket.height / (float)this.overlayImage.ActualHeight;
+            float scale = Math.Max(scaleX, scaleY);
             int count = 10;
             if (e != null)
             {
-                if (x * (double)val1 > (double)e.xpos && x * (double)val1 < (double)e.xpos + (double)count && (y * (double)val1 > (double)e.ypos && y * (double)val1 < (double)e.ypos + (double)e.height))
+                if (x * scale > e.xpos && x * scale < e.xpos + count && (y * scale > e.ypos && y * scale < e.ypos + e.height))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeWE);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeLeft;
                 }
-                else if (x * (double)val1 > (double)e.xpos + (double)e.width - 10.0 && x * (double)val1 < (double)e.xpos + (double)e.width && (y * (double)val1 > (double)e.ypos && y * (double)val1 < (double)e.ypos + (double)e.height))
+                else if (x * scale > e.xpos + e.width - 10.0 && x * scale < e.xpos + e.width && (y * scale > e.ypos && y * scale < e.ypos + e.height))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeWE);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeRight;
                 }
-                else if (x * (double)val1 > (double)e.xpos && x * (double)val1 < (double)e.xpos + (double)e.width && (y * (double)val1 > (double)e.ypos && y * (double)val1 < (double)e.ypos + (double)count))
+                else if (x * scale > e.xpos && x * scale < e.xpos + e.width && (y * scale > e.ypos && y * scale < e.ypos + count))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeNS);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeTop;
                 }
-                else if (x * (double)val1 > (double)e.xpos && x * (double)val1 < (double)e.xpos + (double)e.width && (y * (double)val1 > (double)e.ypos + (double)e.height - (double)count && y * (double)val1 < (double)e.ypos + (double)e.height))
+                else if (x * scale > e.xpos && x * scale < e.xpos + e.width && (y * scale > e.ypos + e.height - count && y * scale < e.ypos + e.height))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeNS);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeBottom;
@@ -481,24 +475,24 @@ namespace TicketPrinter
         /// <summary>
         /// Returns the topmost element under the point on an active layer, or null if there is
         /// none. Elements are sorted by zorder and the list is reversed, so higher layers win.
-        /// OrderBy is stable, so among equal zorders the one later in the list wins. The flag keeps
-        /// the first match.
+        /// OrderBy is stable, so among equal zorders the one later in the list wins. found keeps the
+        /// first match.
         /// </summary>
         private TicketElement hitTest(double x, double y)
         {
             TicketElement hit = null;
             List<TicketElement> first = System.Linq.Enumerable.ToList(ticket.elements.OrderBy(o => o.zorder));
             first.Reverse();
-            float num1 = (float)this.ticket.width / (float)this.overlayImage.ActualWidth;
-            float num2 = (float)this.ticket.height / (float)this.overlayImage.ActualHeight;
-            float val1 = Math.Max(num1, num2);
-            bool flag = false;
+            float scaleX = (float)this.ticket.width / (float)this.overlayImage.ActualWidth;
+            float scaleY = (float)this.ticket.height / (float)this.overlayImage.ActualHeight;
+            float scale = Math.Max(scaleX, scaleY);
+            bool found = false;
             foreach (TicketElement element in first)
             {
-                if (this.activeLayers.Contains(element.zorder) && (x * (double)val1 > (double)element.xpos && x * (double)val1 < (double)element.xpos + (double)element.width && (y * (double)val1 > (double)element.ypos && y * (double)val1 < (double)element.ypos + (double)element.height)) && !flag)
+                if (this.activeLayers.Contains(element.zorder) && (x * scale > element.xpos && x * scale < element.xpos + element.width && (y * scale > element.ypos && y * scale < element.ypos + element.height)) && !found)
                 {
                     hit = element;
-                    flag = true;
+                    found = true;
                 }
             }
             return hit;
@@ -532,28 +526,28 @@ namespace TicketPrinter
         /// </summary>
         private string getNewElementName()
         {
-            int num = 0;
-            string str = "New Element";
-            List<string> stringList = new List<string>();
+            int number = 0;
+            string name = "New Element";
+            List<string> names = new List<string>();
             foreach (TicketElement element in this.ticket.elements)
             {
                 if (element.name.Contains("New Element"))
                 {
-                    stringList.Add(element.name);
+                    names.Add(element.name);
                 }
             }
-            bool flag = false;
-            while (!flag)
+            bool found = false;
+            while (!found)
             {
-                string str1 = str + " " + (object)num;
-                if (!stringList.Contains(str1))
+                string candidate = name + " " + number;
+                if (!names.Contains(candidate))
                 {
-                    str = str1;
-                    flag = true;
+                    name = candidate;
+                    found = true;
                 }
-                ++num;
+                ++number;
             }
-            return str;
+            return name;
         }
 
         private void addElementButton_Click(object sender, RoutedEventArgs e)
@@ -576,9 +570,7 @@ namespace TicketPrinter
             bool grid = (bool)menu_showgrid.IsChecked;
             bool editor = (bool)menu_showeditor.IsChecked;
             SettingsWindow settingsWindow = new SettingsWindow();
-            bool? nullable = settingsWindow.ShowDialog();
-            bool flag = true;
-            if (nullable == flag)
+            if (settingsWindow.ShowDialog() == true)
             {
                 loadSettings(settingsLocation);
                 AlignmentGrid = generateAlignmentGrid(ticket, settings.gridSpacing);
@@ -595,9 +587,7 @@ namespace TicketPrinter
         {
             ticket.previewBitmap = previewBitmap;
             PrintOptionsDialog printoptions = new PrintOptionsDialog(ticket);
-            bool? nullable = printoptions.ShowDialog();
-            bool flag = true;
-            if (nullable == flag)
+            if (printoptions.ShowDialog() == true)
             {
                 printAction action = printoptions.action;
                 // The batch counters are reset before either action, because the page handler
@@ -625,7 +615,7 @@ namespace TicketPrinter
                     // layout starts at the page corner.
                     printDocument.DefaultPageSettings.PrinterResolution.Kind = PrinterResolutionKind.High;
                     printDocument.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
-                    int num1 = (int)printDocument.DefaultPageSettings.HardMarginX;
+                    int hardMarginX = (int)printDocument.DefaultPageSettings.HardMarginX;
                     printDocument.OriginAtMargins = false;
                     printDocument.DefaultPageSettings.Landscape = false;
 
@@ -636,7 +626,7 @@ namespace TicketPrinter
                     printDocument.PrintPage += new PrintPageEventHandler(this.pd_PrintBatchPageT);
                     System.Windows.Forms.PrintPreviewDialog printPreviewDialog = new System.Windows.Forms.PrintPreviewDialog();
                     printPreviewDialog.Document = printDocument;
-                    int num2 = (int)printPreviewDialog.ShowDialog();
+                    printPreviewDialog.ShowDialog();
                     printPreviewDialog.Dispose();
                     printDocument.Dispose();
                 }
@@ -743,11 +733,8 @@ namespace TicketPrinter
             {
                 try
                 {
-                    float num1 = (float)this.ticket.width / (float)this.overlayImage.ActualWidth;
-                    float num2 = (float)this.ticket.height / (float)this.overlayImage.ActualHeight;
-                    Math.Max(num1, num2);
-                    double num3 = e.GetPosition((IInputElement)this.overlayImage).X;
-                    double num4 = e.GetPosition((IInputElement)this.overlayImage).Y;
+                    double mouseUpX = e.GetPosition(this.overlayImage).X;
+                    double mouseUpY = e.GetPosition(this.overlayImage).Y;
                     switch (mouseFunction)
                     {
                         case MainWindow.mouseMoveFunction.resizeBottom:
@@ -795,7 +782,7 @@ namespace TicketPrinter
                             break;
                         default:
                             // A click without movement commits nothing and adds no undo step.
-                            if (this.mouseDownX != num3 || this.mouseDownY != num4)
+                            if (this.mouseDownX != mouseUpX || this.mouseDownY != mouseUpY)
                             {
                                 this.currentlySelectedElement.xpos = this.currentlySelectedElementChangePreview.xpos;
                                 this.currentlySelectedElement.ypos = this.currentlySelectedElementChangePreview.ypos;
@@ -815,37 +802,37 @@ namespace TicketPrinter
                     return;
                 try
                 {
-                    TicketElement hit = this.hitTest(e.GetPosition((IInputElement)this.overlayImage).X, e.GetPosition((IInputElement)this.overlayImage).Y);
+                    TicketElement hit = this.hitTest(e.GetPosition(this.overlayImage).X, e.GetPosition(this.overlayImage).Y);
                     foreach (System.Windows.Controls.ListBoxItem item in this.ticketElementsListBox.Items)
                     {
                         if (hit != null && ((TicketElement)item.Tag).name == hit.name && ((TicketElement)item.Tag).xpos == hit.xpos && (((TicketElement)item.Tag).ypos == hit.ypos && ((TicketElement)item.Tag).width == hit.width) && ((TicketElement)item.Tag).height == hit.height)
                         {
-                            this.ticketElementsListBox.SelectedItem = (object)item;
+                            this.ticketElementsListBox.SelectedItem = item;
                             this.currentlySelectedElement = (TicketElement)((System.Windows.Controls.ListBoxItem)this.ticketElementsListBox.SelectedItem).Tag;
                         }
                     }
                     System.Windows.Controls.ContextMenu contextMenu = new System.Windows.Controls.ContextMenu();
-                    System.Windows.Controls.MenuItem menuItem1 = new System.Windows.Controls.MenuItem();
-                    menuItem1.Header = (object)"Add New Element";
-                    menuItem1.Click += new RoutedEventHandler(this.add_Click);
-                    contextMenu.Items.Add((object)menuItem1);
-                    System.Windows.Controls.MenuItem menuItem2 = new System.Windows.Controls.MenuItem();
-                    menuItem2.Header = (object)"Copy this Element";
-                    menuItem2.Click += new RoutedEventHandler(this.copyElementButton_Click);
-                    contextMenu.Items.Add((object)menuItem2);
-                    System.Windows.Controls.MenuItem menuItem3 = new System.Windows.Controls.MenuItem();
-                    menuItem3.Header = (object)"Remove This Element";
-                    menuItem3.Click += new RoutedEventHandler(this.remove_Click);
-                    contextMenu.Items.Add((object)menuItem3);
-                    System.Windows.Controls.MenuItem menuItem4 = new System.Windows.Controls.MenuItem();
-                    menuItem4.Header = (object)"Send Backward";
-                    menuItem4.Click += new RoutedEventHandler(this.sendback_Click);
-                    contextMenu.Items.Add((object)menuItem4);
-                    System.Windows.Controls.MenuItem menuItem5 = new System.Windows.Controls.MenuItem();
-                    menuItem5.Header = (object)"Bring Forward";
-                    menuItem5.Click += new RoutedEventHandler(this.bringforward_Click);
-                    contextMenu.Items.Add((object)menuItem5);
-                    contextMenu.PlacementTarget = (UIElement)this.overlayImage;
+                    System.Windows.Controls.MenuItem addMenuItem = new System.Windows.Controls.MenuItem();
+                    addMenuItem.Header = "Add New Element";
+                    addMenuItem.Click += new RoutedEventHandler(this.add_Click);
+                    contextMenu.Items.Add(addMenuItem);
+                    System.Windows.Controls.MenuItem copyMenuItem = new System.Windows.Controls.MenuItem();
+                    copyMenuItem.Header = "Copy this Element";
+                    copyMenuItem.Click += new RoutedEventHandler(this.copyElementButton_Click);
+                    contextMenu.Items.Add(copyMenuItem);
+                    System.Windows.Controls.MenuItem removeMenuItem = new System.Windows.Controls.MenuItem();
+                    removeMenuItem.Header = "Remove This Element";
+                    removeMenuItem.Click += new RoutedEventHandler(this.remove_Click);
+                    contextMenu.Items.Add(removeMenuItem);
+                    System.Windows.Controls.MenuItem sendBackwardMenuItem = new System.Windows.Controls.MenuItem();
+                    sendBackwardMenuItem.Header = "Send Backward";
+                    sendBackwardMenuItem.Click += new RoutedEventHandler(this.sendback_Click);
+                    contextMenu.Items.Add(sendBackwardMenuItem);
+                    System.Windows.Controls.MenuItem bringForwardMenuItem = new System.Windows.Controls.MenuItem();
+                    bringForwardMenuItem.Header = "Bring Forward";
+                    bringForwardMenuItem.Click += new RoutedEventHandler(this.bringforward_Click);
+                    contextMenu.Items.Add(bringForwardMenuItem);
+                    contextMenu.PlacementTarget = this.overlayImage;
                     contextMenu.IsOpen = true;
                 }
                 catch
@@ -873,15 +860,15 @@ namespace TicketPrinter
         /// </summary>
         private void sendback_Click(object sender, RoutedEventArgs e)
         {
-            int index1 = this.ticket.elements.IndexOf(this.currentlySelectedElement);
-            TicketElement element = this.ticket.elements[index1];
-            this.ticket.elements.RemoveAt(index1);
-            int index2 = index1 - 1;
-            if (index2 > index1)
-                --index2;
-            if (index2 < 0)
-                index2 = 0;
-            this.ticket.elements.Insert(index2, element);
+            int index = this.ticket.elements.IndexOf(this.currentlySelectedElement);
+            TicketElement element = this.ticket.elements[index];
+            this.ticket.elements.RemoveAt(index);
+            int newIndex = index - 1;
+            if (newIndex > index)
+                --newIndex;
+            if (newIndex < 0)
+                newIndex = 0;
+            this.ticket.elements.Insert(newIndex, element);
             this.refresh(true);
         }
 
@@ -892,15 +879,15 @@ namespace TicketPrinter
         /// </summary>
         private void bringforward_Click(object sender, RoutedEventArgs e)
         {
-            int index1 = this.ticket.elements.IndexOf(this.currentlySelectedElement);
-            TicketElement element = this.ticket.elements[index1];
-            this.ticket.elements.RemoveAt(index1);
-            int index2 = index1 + 2;
-            if (index2 > index1)
-                --index2;
-            if (index2 > this.ticket.elements.Count)
-                index2 = this.ticket.elements.Count;
-            this.ticket.elements.Insert(index2, element);
+            int index = this.ticket.elements.IndexOf(this.currentlySelectedElement);
+            TicketElement element = this.ticket.elements[index];
+            this.ticket.elements.RemoveAt(index);
+            int newIndex = index + 2;
+            if (newIndex > index)
+                --newIndex;
+            if (newIndex > this.ticket.elements.Count)
+                newIndex = this.ticket.elements.Count;
+            this.ticket.elements.Insert(newIndex, element);
             this.refresh(true);
         }
     }
