@@ -135,7 +135,7 @@ namespace TicketPrinter
         }
 
 
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void donateButton_Click(object sender, RoutedEventArgs e)
         {
             string business = "donate@cinema-tickets.example";
             string itemName = "TicketMaker";
@@ -153,7 +153,7 @@ namespace TicketPrinter
         /// Saves the current preview bitmap as a PNG. It is saved at preview scale, not re-rendered
         /// at full size.
         /// </summary>
-        private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+        private void exportPngMenuItem_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.SaveFileDialog sfd = new System.Windows.Forms.SaveFileDialog();
             sfd.AddExtension = true;
@@ -565,7 +565,7 @@ namespace TicketPrinter
         /// afterwards, so reloading settings does not change them. The grid is rebuilt with the new
         /// spacing and colour.
         /// </summary>
-        private void MenuItem_Click_3(object sender, RoutedEventArgs e)
+        private void settingsMenuItem_Click(object sender, RoutedEventArgs e)
         {
             bool grid = (bool)menu_showgrid.IsChecked;
             bool editor = (bool)menu_showeditor.IsChecked;
@@ -583,7 +583,7 @@ namespace TicketPrinter
         /// <summary>
         /// The dialog receives the current preview bitmap through the ticket.
         /// </summary>
-        private void MenuItem_Click_4(object sender, RoutedEventArgs e)
+        private void printMenuItem_Click(object sender, RoutedEventArgs e)
         {
             ticket.previewBitmap = previewBitmap;
             PrintOptionsDialog printoptions = new PrintOptionsDialog(ticket);

@@ -223,7 +223,7 @@ namespace TicketPrinter
                 boarderColorPicker.SelectedColor = toMediaColor(element.boarderColor);
 
                 textBoxTextValue.Text = element.textString;
-                primaryGradient3.SelectedColor = toMediaColor(element.textColor);
+                textColorPicker.SelectedColor = toMediaColor(element.textColor);
                 selectComboBoxItem(fontComboBox, element.textFont);
                 numericFontSize.Value = element.textSize;
                 checkBoxBold.IsChecked = element.textStyle.Contains(md.FontStyle.Bold);
@@ -252,7 +252,7 @@ namespace TicketPrinter
                     imageChoice = "Linear Barcode";
                 }
                 selectComboBoxItem(imageSelectionComboBox, imageChoice);
-                ImageTransparencySlider1.Value = element.imageTransparency;
+                imageTransparencySlider.Value = element.imageTransparency;
                 selectComboBoxItem(imageRotationComboBox, rotationText(element.imageRotation));
                 selectComboBoxItem(imageVerticalAlignmentComboBox, element.imageVerticalAlignment);
                 selectComboBoxItem(imageHorizontalAlignmentComboBox, element.imageHorizontalAlignment);
@@ -266,7 +266,7 @@ namespace TicketPrinter
                 {
                     box.Value = null;
                 }
-                foreach (Xceed.Wpf.Toolkit.ColorPicker picker in new[] { primaryGradient1, primaryGradient2, primaryGradient3, boarderColorPicker })
+                foreach (Xceed.Wpf.Toolkit.ColorPicker picker in new[] { primaryGradient1, primaryGradient2, textColorPicker, boarderColorPicker })
                 {
                     picker.SelectedColor = null;
                 }

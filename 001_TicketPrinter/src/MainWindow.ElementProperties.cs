@@ -114,7 +114,7 @@ namespace TicketPrinter
             refresh(true);
         }
 
-        private void MenuItem_Click_5(object sender, System.Windows.RoutedEventArgs e)
+        private void exitMenuItem_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             System.Windows.Application.Current.Shutdown();
         }
@@ -198,15 +198,15 @@ namespace TicketPrinter
         {
         }
 
-        private void primaryGradient3_LostFocus(object sender, System.Windows.RoutedEventArgs e)
+        private void textColorPicker_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             if (currentlySelectedElement != null)
             {
                 // The text colour follows the same rule: convert the picker colour, and redraw
                 // only when it differs.
-                if (currentlySelectedElement.textColor != System.Drawing.Color.FromArgb(primaryGradient3.SelectedColor.Value.A, primaryGradient3.SelectedColor.Value.R, primaryGradient3.SelectedColor.Value.G, primaryGradient3.SelectedColor.Value.B))
+                if (currentlySelectedElement.textColor != System.Drawing.Color.FromArgb(textColorPicker.SelectedColor.Value.A, textColorPicker.SelectedColor.Value.R, textColorPicker.SelectedColor.Value.G, textColorPicker.SelectedColor.Value.B))
                 {
-                    currentlySelectedElement.textColor = System.Drawing.Color.FromArgb(primaryGradient3.SelectedColor.Value.A, primaryGradient3.SelectedColor.Value.R, primaryGradient3.SelectedColor.Value.G, primaryGradient3.SelectedColor.Value.B);
+                    currentlySelectedElement.textColor = System.Drawing.Color.FromArgb(textColorPicker.SelectedColor.Value.A, textColorPicker.SelectedColor.Value.R, textColorPicker.SelectedColor.Value.G, textColorPicker.SelectedColor.Value.B);
                     refresh(true);
                 }
             }

@@ -198,7 +198,7 @@ namespace TicketPrinter
         /// <summary>
         /// The preview button in the film panel previews a printed page.
         /// </summary>
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void previewButton_Click(object sender, RoutedEventArgs e)
         {
             printTestMenuItem_Click(sender, e);
         }

@@ -104,14 +104,14 @@ namespace TicketPrinter
 
         }
 
-        private void MenuItem_Checked(object sender, RoutedEventArgs e)
+        private void MenuItemShowGrid_Checked(object sender, RoutedEventArgs e)
         { // grid back ground
             this.Dispatcher.BeginInvoke(new Action(() => {
                 gridImage.Visibility = Visibility.Visible;
             }));
         }
 
-        private void MenuItem_Unchecked(object sender, RoutedEventArgs e)
+        private void MenuItemShowGrid_Unchecked(object sender, RoutedEventArgs e)
         {
             this.Dispatcher.BeginInvoke(new Action(() => {
                 gridImage.Visibility = Visibility.Hidden;
@@ -189,7 +189,7 @@ namespace TicketPrinter
             }
         }
 
-        private void buttonApply_Copy4_Click(object sender, RoutedEventArgs e)
+        private void buttonApplyHeight_Click(object sender, RoutedEventArgs e)
         {
             if (currentlySelectedElement != null)
             {
@@ -207,7 +207,7 @@ namespace TicketPrinter
         /// <summary>
         /// Same rule as the height apply: an empty box and unchanged widths do nothing.
         /// </summary>
-        private void buttonApply_Copy5_Click(object sender, RoutedEventArgs e)
+        private void buttonApplyWidth_Click(object sender, RoutedEventArgs e)
         {
             if (currentlySelectedElement != null)
             {
@@ -224,7 +224,7 @@ namespace TicketPrinter
         /// <summary>
         /// Same rule for the X position.
         /// </summary>
-        private void buttonApply_Copy2_Click(object sender, RoutedEventArgs e)
+        private void buttonApplyXpos_Click(object sender, RoutedEventArgs e)
         {
             if (currentlySelectedElement != null)
             {
@@ -241,7 +241,7 @@ namespace TicketPrinter
         /// <summary>
         /// Same rule for the Y position.
         /// </summary>
-        private void buttonApply_Copy3_Click(object sender, RoutedEventArgs e)
+        private void buttonApplyYpos_Click(object sender, RoutedEventArgs e)
         {
             if (currentlySelectedElement != null)
             {

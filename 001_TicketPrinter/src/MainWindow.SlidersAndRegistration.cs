@@ -606,7 +606,7 @@ namespace TicketPrinter
 
         private void updateElementImageTransparancy(double value)
         {
-            Console.WriteLine("text transparency changed: " + this.ImageTransparencySlider1.Value);
+            Console.WriteLine("text transparency changed: " + this.imageTransparencySlider.Value);
             if (currentlySelectedElement != null)
             {
                 currentlySelectedElement.imageTransparency = (float)value;
@@ -642,7 +642,7 @@ namespace TicketPrinter
             }
         }
 
-        private void ImageTransparencySlider1_MouseUp(object sender, MouseButtonEventArgs e)
+        private void ImageTransparencySlider_MouseUp(object sender, MouseButtonEventArgs e)
         {
             var selectedValue = this.ticketElementsListBox.SelectedItem;
         }
@@ -694,13 +694,13 @@ namespace TicketPrinter
         }
 
         #region Donation
-        private void MenuItem_Click_6(object sender, RoutedEventArgs e)
+        private void donateMenuItem_Click(object sender, RoutedEventArgs e)
         {
             DonationWindow dlg = new DonationWindow();
             dlg.Show();
         }
 
-        private void MenuItem_Click_7(object sender, RoutedEventArgs e)
+        private void registerMenuItem_Click(object sender, RoutedEventArgs e)
         {
             RegistrationWindow dlg = new RegistrationWindow();
             dlg.Show();

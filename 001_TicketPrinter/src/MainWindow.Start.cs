@@ -300,7 +300,7 @@ namespace TicketPrinter
 
         private void PrintCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            MenuItem_Click_4(sender, e);
+            printMenuItem_Click(sender, e);
         }
 
         /// <summary>
@@ -358,7 +358,7 @@ namespace TicketPrinter
         /// <summary>
         /// The menu item before Donate and Register: checks for updates.
         /// </summary>
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void checkForUpdatesMenuItem_Click(object sender, RoutedEventArgs e)
         {
             checkForUpdates();
         }

@@ -34,10 +34,10 @@ namespace TicketPrinter
         internal IntegerUpDown numericCornerRadius;
         internal Slider gradientFocusSlider;
         internal Slider gradientScaleSlider;
-        internal Button buttonApply_Copy13;
+        internal Button buttonApplyCornerRadius;
         internal Slider textTransparencySlider;
         internal TextBox textBoxTextValue;
-        internal ColorPicker primaryGradient3;
+        internal ColorPicker textColorPicker;
         internal CheckBox checkBoxBold;
         internal CheckBox checkBoxUnderline;
         internal CheckBox checkBoxItalic;
@@ -48,24 +48,24 @@ namespace TicketPrinter
         internal ComboBox textHorizontalAlignmentComboBox;
         internal CheckBox checkBoxStrikeout;
         internal CheckBox checkBoxIncrement;
-        internal Button buttonApply_Copy;
+        internal Button buttonApplyText;
         internal CheckBox checkBoxWrapText;
         internal IntegerUpDown numericWidth;
-        internal Button buttonApply_Copy5;
+        internal Button buttonApplyWidth;
         internal DecimalUpDown numericWidth_Inches;
         internal IntegerUpDown numericLayer;
-        internal Button buttonApply_Copy1;
-        internal Button buttonApply_Copy4;
+        internal Button buttonApplyLayer;
+        internal Button buttonApplyHeight;
         internal IntegerUpDown numericHeight;
         internal DecimalUpDown numericHeight_Inches;
-        internal Button buttonApply_Copy3;
+        internal Button buttonApplyYpos;
         internal IntegerUpDown numericYpos;
         internal DecimalUpDown numericYpos_Inches;
-        internal Button buttonApply_Copy2;
+        internal Button buttonApplyXpos;
         internal IntegerUpDown numericXpos;
         internal DecimalUpDown numericXpos_Inches;
         internal IntegerUpDown numericZorder;
-        internal Button buttonApply_Copy6;
+        internal Button buttonApplyZorder;
         internal TextBox textboxName;
         internal CheckBox checkBoxBoarderTop;
         internal CheckBox checkBoxBoarderBottom;
@@ -74,13 +74,13 @@ namespace TicketPrinter
         internal IntegerUpDown boarderThicknessUpDown;
         internal ColorPicker boarderColorPicker;
         internal ComboBox imageSelectionComboBox;
-        internal Slider ImageTransparencySlider1;
+        internal Slider imageTransparencySlider;
         internal ComboBox imageRotationComboBox;
         internal ComboBox imageHorizontalAlignmentComboBox;
         internal ComboBox imageVerticalAlignmentComboBox;
         internal Image elementImagePreview;
         internal ComboBox colorSchemeComboBox;
-        internal Button buttonApply;
+        internal Button buttonApplyName;
         internal ListBox ticketElementsListBox;
         internal Button addElementButton;
         internal Button deleteElementButton;
@@ -160,22 +160,22 @@ namespace TicketPrinter
             importbindingsMenuItem = new MenuItem();
             importbindingsMenuItem.Click += importbindingsMenuItem_Click;
 
-            var menuItem2 = new MenuItem();
-            menuItem2.Click += MenuItem_Click_2;
+            var exportPngMenuItem = new MenuItem();
+            exportPngMenuItem.Click += exportPngMenuItem_Click;
 
-            var menuItem4 = new MenuItem();
-            menuItem4.Click += MenuItem_Click_4;
+            var printMenuItem = new MenuItem();
+            printMenuItem.Click += printMenuItem_Click;
 
             recentlyUsedMenuItem = new MenuItem();
 
-            var menuItem5 = new MenuItem();
-            menuItem5.Click += MenuItem_Click_5;
+            var exitMenuItem = new MenuItem();
+            exitMenuItem.Click += exitMenuItem_Click;
 
             UndoMenu = new MenuItem();
             UndoMenu.Click += UndoMenu_Click;
 
-            var menuItem3 = new MenuItem();
-            menuItem3.Click += MenuItem_Click_3;
+            var settingsMenuItem = new MenuItem();
+            settingsMenuItem.Click += settingsMenuItem_Click;
 
             TicketDetailsMenu = new MenuItem();
             TicketDetailsMenu.Click += TicketDetailsMenu_Click;
@@ -193,8 +193,8 @@ namespace TicketPrinter
             menu_showeditor.Unchecked += MenuItemShowEditor_Unchecked;
 
             menu_showgrid = new MenuItem { IsCheckable = true };
-            menu_showgrid.Checked += MenuItem_Checked;
-            menu_showgrid.Unchecked += MenuItem_Unchecked;
+            menu_showgrid.Checked += MenuItemShowGrid_Checked;
+            menu_showgrid.Unchecked += MenuItemShowGrid_Unchecked;
 
             menu_snaptogrid = new MenuItem { IsCheckable = true };
             menu_snaptogrid.Checked += MenuItemSnapToGrid_Checked;
@@ -204,14 +204,14 @@ namespace TicketPrinter
             menu_snaptoelement.Checked += MenuItemSnapToElement_Checked;
             menu_snaptoelement.Unchecked += MenuItemSnapToElement_Unchecked;
 
-            var menuItem = new MenuItem();
-            menuItem.Click += MenuItem_Click;
+            var checkForUpdatesMenuItem = new MenuItem();
+            checkForUpdatesMenuItem.Click += checkForUpdatesMenuItem_Click;
 
-            var menuItem6 = new MenuItem();
-            menuItem6.Click += MenuItem_Click_6;
+            var donateMenuItem = new MenuItem();
+            donateMenuItem.Click += donateMenuItem_Click;
 
-            var menuItem7 = new MenuItem();
-            menuItem7.Click += MenuItem_Click_7;
+            var registerMenuItem = new MenuItem();
+            registerMenuItem.Click += registerMenuItem_Click;
 
             // The file commands bound above; each item takes its caption from its command.
             var newMenuItem = new MenuItem { Command = ApplicationCommands.New };
@@ -220,12 +220,12 @@ namespace TicketPrinter
             var saveAsMenuItem = new MenuItem { Command = ApplicationCommands.SaveAs };
 
             importbindingsMenuItem.Header = "Import Custom Bindings...";
-            menuItem2.Header = "Export as PNG...";
-            menuItem4.Header = "Print...";
+            exportPngMenuItem.Header = "Export as PNG...";
+            printMenuItem.Header = "Print...";
             recentlyUsedMenuItem.Header = "Recent Files";
-            menuItem5.Header = "Exit";
+            exitMenuItem.Header = "Exit";
             UndoMenu.Header = "Undo";
-            menuItem3.Header = "Settings...";
+            settingsMenuItem.Header = "Settings...";
             TicketDetailsMenu.Header = "Ticket Details...";
             ApplyTheaterInfoMenu.Header = "Apply Theater Info";
             ApplyBindingsMenu.Header = "Apply Bindings";
@@ -234,15 +234,15 @@ namespace TicketPrinter
             menu_showgrid.Header = "Show Grid";
             menu_snaptogrid.Header = "Snap to Grid";
             menu_snaptoelement.Header = "Snap to Elements";
-            menuItem.Header = "Check for Updates";
-            menuItem6.Header = "Donate";
-            menuItem7.Header = "Register";
+            checkForUpdatesMenuItem.Header = "Check for Updates";
+            donateMenuItem.Header = "Donate";
+            registerMenuItem.Header = "Register";
 
             foreach (var item in new[] {
-                SubMenu("_File", newMenuItem, openMenuItem, saveMenuItem, saveAsMenuItem, importbindingsMenuItem, menuItem2, menuItem4, recentlyUsedMenuItem, menuItem5),
-                SubMenu("_Edit", UndoMenu, menuItem3, TicketDetailsMenu, ApplyTheaterInfoMenu, ApplyBindingsMenu, ColorSchemesMenu),
+                SubMenu("_File", newMenuItem, openMenuItem, saveMenuItem, saveAsMenuItem, importbindingsMenuItem, exportPngMenuItem, printMenuItem, recentlyUsedMenuItem, exitMenuItem),
+                SubMenu("_Edit", UndoMenu, settingsMenuItem, TicketDetailsMenu, ApplyTheaterInfoMenu, ApplyBindingsMenu, ColorSchemesMenu),
                 SubMenu("_View", menu_showeditor, menu_showgrid, menu_snaptogrid, menu_snaptoelement),
-                SubMenu("_Help", menuItem, menuItem6, menuItem7) })
+                SubMenu("_Help", checkForUpdatesMenuItem, donateMenuItem, registerMenuItem) })
             {
                 mainMenu.Items.Add(item);
             }
@@ -290,7 +290,7 @@ namespace TicketPrinter
             gradientScaleSlider.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(GradientScaleSlider_DragCompleted));
             gradientScaleSlider.ValueChanged += GradientScaleSlider_ValueChanged;
 
-            buttonApply_Copy13 = new Button();
+            buttonApplyCornerRadius = new Button();
 
             textTransparencySlider = new Slider();
             textTransparencySlider.ValueChanged += TextTransparencySlider_ValueChanged;
@@ -300,8 +300,8 @@ namespace TicketPrinter
             textBoxTextValue = new TextBox();
             textBoxTextValue.LostFocus += textBoxTextValue_LostFocus;
 
-            primaryGradient3 = new ColorPicker();
-            primaryGradient3.LostFocus += primaryGradient3_LostFocus;
+            textColorPicker = new ColorPicker();
+            textColorPicker.LostFocus += textColorPicker_LostFocus;
 
             checkBoxBold = new CheckBox();
             checkBoxBold.Checked += checkBoxBold_Checked;
@@ -338,7 +338,7 @@ namespace TicketPrinter
             checkBoxIncrement.Checked += checkBoxIncrement_Checked;
             checkBoxIncrement.Unchecked += checkBoxIncrement_Unchecked;
 
-            buttonApply_Copy = new Button();
+            buttonApplyText = new Button();
 
             checkBoxWrapText = new CheckBox();
             checkBoxWrapText.Unchecked += checkBoxWrapText_Unchecked;
@@ -348,8 +348,8 @@ namespace TicketPrinter
             numericWidth.ValueChanged += numericWidth_ValueChanged;
             numericWidth.LostFocus += numericWidth_LostFocus;
 
-            buttonApply_Copy5 = new Button();
-            buttonApply_Copy5.Click += buttonApply_Copy5_Click;
+            buttonApplyWidth = new Button();
+            buttonApplyWidth.Click += buttonApplyWidth_Click;
 
             numericWidth_Inches = new DecimalUpDown();
             numericWidth_Inches.ValueChanged += numericWidth_Inches_ValueChanged;
@@ -358,10 +358,10 @@ namespace TicketPrinter
             numericLayer.ValueChanged += numericXpos_ValueChanged;
             numericLayer.LostFocus += numericLayer_LostFocus;
 
-            buttonApply_Copy1 = new Button();
+            buttonApplyLayer = new Button();
 
-            buttonApply_Copy4 = new Button();
-            buttonApply_Copy4.Click += buttonApply_Copy4_Click;
+            buttonApplyHeight = new Button();
+            buttonApplyHeight.Click += buttonApplyHeight_Click;
 
             numericHeight = new IntegerUpDown();
             numericHeight.ValueChanged += numericHeight_ValueChanged;
@@ -370,8 +370,8 @@ namespace TicketPrinter
             numericHeight_Inches = new DecimalUpDown();
             numericHeight_Inches.ValueChanged += numericHeight_Inches_ValueChanged;
 
-            buttonApply_Copy3 = new Button();
-            buttonApply_Copy3.Click += buttonApply_Copy3_Click;
+            buttonApplyYpos = new Button();
+            buttonApplyYpos.Click += buttonApplyYpos_Click;
 
             numericYpos = new IntegerUpDown();
             numericYpos.ValueChanged += numericYpos_ValueChanged;
@@ -380,8 +380,8 @@ namespace TicketPrinter
             numericYpos_Inches = new DecimalUpDown();
             numericYpos_Inches.ValueChanged += numericYpos_Inches_ValueChanged;
 
-            buttonApply_Copy2 = new Button();
-            buttonApply_Copy2.Click += buttonApply_Copy2_Click;
+            buttonApplyXpos = new Button();
+            buttonApplyXpos.Click += buttonApplyXpos_Click;
 
             numericXpos = new IntegerUpDown();
             numericXpos.ValueChanged += numericXpos_ValueChanged;
@@ -394,7 +394,7 @@ namespace TicketPrinter
             numericZorder.ValueChanged += numericZorder_ValueChanged;
             numericZorder.LostFocus += numericZorder_LostFocus;
 
-            buttonApply_Copy6 = new Button();
+            buttonApplyZorder = new Button();
 
             textboxName = new TextBox();
             textboxName.LostFocus += textboxName_LostFocus;
@@ -425,10 +425,10 @@ namespace TicketPrinter
             imageSelectionComboBox.SelectionChanged += imageSelectionComboBox_SelectionChanged;
             imageSelectionComboBox.DropDownClosed += imageSelectionComboBox_DropDownClosed;
 
-            ImageTransparencySlider1 = new Slider();
-            ImageTransparencySlider1.ValueChanged += ImageTransparencySlider_ValueChanged;
-            ImageTransparencySlider1.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler(ImageTransparencySlider_DragStarted));
-            ImageTransparencySlider1.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(ImageTransparencySlider_DragCompleted));
+            imageTransparencySlider = new Slider();
+            imageTransparencySlider.ValueChanged += ImageTransparencySlider_ValueChanged;
+            imageTransparencySlider.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler(ImageTransparencySlider_DragStarted));
+            imageTransparencySlider.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(ImageTransparencySlider_DragCompleted));
 
             imageRotationComboBox = new ComboBox();
             imageRotationComboBox.SelectionChanged += imageRotationComboBox_SelectionChanged;
@@ -444,23 +444,23 @@ namespace TicketPrinter
             colorSchemeComboBox = new ComboBox();
             colorSchemeComboBox.SelectionChanged += colorSchemeComboBox_SelectionChanged;
 
-            buttonApply = new Button();
+            buttonApplyName = new Button();
 
             AddChildren(elementPropertiesGrid,
                 bindinglistcombobox, gradientTransparencySlider, primaryGradient1, primaryGradient2,
                 gradientDirectionComboBox, numericCornerRadius, gradientFocusSlider, gradientScaleSlider,
-                buttonApply_Copy13, textTransparencySlider, textBoxTextValue, primaryGradient3,
+                buttonApplyCornerRadius, textTransparencySlider, textBoxTextValue, textColorPicker,
                 checkBoxBold, checkBoxUnderline, checkBoxItalic, fontComboBox, numericFontSize,
                 textRotationComboBox, textVerticalAlignmentComboBox, textHorizontalAlignmentComboBox,
-                checkBoxStrikeout, checkBoxIncrement, buttonApply_Copy, checkBoxWrapText,
-                numericWidth, buttonApply_Copy5, numericWidth_Inches, numericLayer, buttonApply_Copy1,
-                buttonApply_Copy4, numericHeight, numericHeight_Inches, buttonApply_Copy3,
-                numericYpos, numericYpos_Inches, buttonApply_Copy2, numericXpos, numericXpos_Inches,
-                numericZorder, buttonApply_Copy6, textboxName,
+                checkBoxStrikeout, checkBoxIncrement, buttonApplyText, checkBoxWrapText,
+                numericWidth, buttonApplyWidth, numericWidth_Inches, numericLayer, buttonApplyLayer,
+                buttonApplyHeight, numericHeight, numericHeight_Inches, buttonApplyYpos,
+                numericYpos, numericYpos_Inches, buttonApplyXpos, numericXpos, numericXpos_Inches,
+                numericZorder, buttonApplyZorder, textboxName,
                 checkBoxBoarderTop, checkBoxBoarderBottom, checkBoxBoarderLeft, checkBoxBoarderRigt,
-                boarderThicknessUpDown, boarderColorPicker, imageSelectionComboBox, ImageTransparencySlider1,
+                boarderThicknessUpDown, boarderColorPicker, imageSelectionComboBox, imageTransparencySlider,
                 imageRotationComboBox, imageHorizontalAlignmentComboBox, imageVerticalAlignmentComboBox,
-                elementImagePreview, colorSchemeComboBox, buttonApply);
+                elementImagePreview, colorSchemeComboBox, buttonApplyName);
 
             // Four groups side by side, each a column of captions and a column of controls: the
             // element's place, its background and border, its text, and its picture. Controls
@@ -469,24 +469,24 @@ namespace TicketPrinter
 
             AddLabels(elementPropertiesGrid, 0, "Name", "Binding", "X (px, in)", "Y (px, in)", "Width", "Height", "Layer", "Order", "Color scheme");
             Place(textboxName, 0, 1, 0, 132);
-            Place(buttonApply, 0, 1, 136, 50);
+            Place(buttonApplyName, 0, 1, 136, 50);
             Place(bindinglistcombobox, 1, 1);
             Place(numericXpos, 2, 1, 0, 60);
             Place(numericXpos_Inches, 2, 1, 64, 68);
-            Place(buttonApply_Copy2, 2, 1, 136, 50);
+            Place(buttonApplyXpos, 2, 1, 136, 50);
             Place(numericYpos, 3, 1, 0, 60);
             Place(numericYpos_Inches, 3, 1, 64, 68);
-            Place(buttonApply_Copy3, 3, 1, 136, 50);
+            Place(buttonApplyYpos, 3, 1, 136, 50);
             Place(numericWidth, 4, 1, 0, 60);
             Place(numericWidth_Inches, 4, 1, 64, 68);
-            Place(buttonApply_Copy5, 4, 1, 136, 50);
+            Place(buttonApplyWidth, 4, 1, 136, 50);
             Place(numericHeight, 5, 1, 0, 60);
             Place(numericHeight_Inches, 5, 1, 64, 68);
-            Place(buttonApply_Copy4, 5, 1, 136, 50);
+            Place(buttonApplyHeight, 5, 1, 136, 50);
             Place(numericLayer, 6, 1, 0, 60);
-            Place(buttonApply_Copy1, 6, 1, 64, 50);
+            Place(buttonApplyLayer, 6, 1, 64, 50);
             Place(numericZorder, 7, 1, 0, 60);
-            Place(buttonApply_Copy6, 7, 1, 64, 50);
+            Place(buttonApplyZorder, 7, 1, 64, 50);
             Place(colorSchemeComboBox, 8, 1);
 
             AddLabels(elementPropertiesGrid, 2, "Color 1", "Color 2", "Direction", "Opacity", "Focus", "Scale", "Corner radius", "Border", "", "Border width", "Border color");
@@ -497,7 +497,7 @@ namespace TicketPrinter
             Place(gradientFocusSlider, 4, 3);
             Place(gradientScaleSlider, 5, 3);
             Place(numericCornerRadius, 6, 3, 0, 60);
-            Place(buttonApply_Copy13, 6, 3, 64, 50);
+            Place(buttonApplyCornerRadius, 6, 3, 64, 50);
             Place(checkBoxBoarderTop, 7, 3, 0, 90);
             Place(checkBoxBoarderBottom, 7, 3, 94, 90);
             Place(checkBoxBoarderLeft, 8, 3, 0, 90);
@@ -507,8 +507,8 @@ namespace TicketPrinter
 
             AddLabels(elementPropertiesGrid, 4, "Text", "Color", "Font", "Size", "Style", "", "Rotation", "Vertical", "Horizontal", "Opacity");
             Place(textBoxTextValue, 0, 5, 0, 132);
-            Place(buttonApply_Copy, 0, 5, 136, 50);
-            Place(primaryGradient3, 1, 5);
+            Place(buttonApplyText, 0, 5, 136, 50);
+            Place(textColorPicker, 1, 5);
             Place(fontComboBox, 2, 5);
             Place(numericFontSize, 3, 5, 0, 60);
             Place(checkBoxBold, 4, 5, 0, 90);
@@ -524,7 +524,7 @@ namespace TicketPrinter
 
             AddLabels(elementPropertiesGrid, 6, "Picture", "Opacity", "Rotation", "Vertical", "Horizontal");
             Place(imageSelectionComboBox, 0, 7);
-            Place(ImageTransparencySlider1, 1, 7);
+            Place(imageTransparencySlider, 1, 7);
             Place(imageRotationComboBox, 2, 7);
             Place(imageVerticalAlignmentComboBox, 3, 7);
             Place(imageHorizontalAlignmentComboBox, 4, 7);
@@ -532,7 +532,7 @@ namespace TicketPrinter
             Grid.SetRowSpan(elementImagePreview, 6);
 
             // Apply buttons without a handler apply the box beside them by taking its focus.
-            foreach (Button button in new[] { buttonApply, buttonApply_Copy, buttonApply_Copy1, buttonApply_Copy2, buttonApply_Copy3, buttonApply_Copy4, buttonApply_Copy5, buttonApply_Copy6, buttonApply_Copy13 })
+            foreach (Button button in new[] { buttonApplyName, buttonApplyText, buttonApplyLayer, buttonApplyXpos, buttonApplyYpos, buttonApplyHeight, buttonApplyWidth, buttonApplyZorder, buttonApplyCornerRadius })
             {
                 button.Content = "Apply";
             }
@@ -548,7 +548,7 @@ namespace TicketPrinter
             checkBoxIncrement.Content = "Increment";
 
             // The values run from 0 to 1 (for the opacities 1 is opaque).
-            foreach (Slider slider in new[] { gradientTransparencySlider, gradientFocusSlider, gradientScaleSlider, textTransparencySlider, ImageTransparencySlider1 })
+            foreach (Slider slider in new[] { gradientTransparencySlider, gradientFocusSlider, gradientScaleSlider, textTransparencySlider, imageTransparencySlider })
             {
                 slider.Maximum = 1;
                 slider.SmallChange = 0.01;
@@ -637,7 +637,7 @@ namespace TicketPrinter
             labelRegistration = new Label();
 
             var previewButton = new Button();
-            previewButton.Click += Button_Click_1;
+            previewButton.Click += previewButton_Click;
 
             AddChildren(movieSearchGrid,
                 tmdbMoviesListBox, MovieSearchButton, MovieSearchTextBox, datetimepickerShowtime,
