@@ -58,19 +58,19 @@ namespace TicketPrinter
                         currentlySelectedElement.imageFile = "QR";
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            elementImagePreview.Source = (ImageSource)BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
+                            elementImagePreview.Source = BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
                         }));
                         break;
                     case "linear barcode":
                         // The renderer makes a new bitmap on each call, which rawimage keeps. The
                         // fitted copy is made from it.
-                        md.Image code39bc = Code128Rendering.MakeBarcodeImage(currentlySelectedElement.textString, 2, true);
-                        currentlySelectedElement.image = TicketGenerator.FixedSize(code39bc, currentlySelectedElement.width, currentlySelectedElement.height, md.Color.White);
-                        currentlySelectedElement.rawimage = code39bc;
+                        md.Image barcode = Code128Rendering.MakeBarcodeImage(currentlySelectedElement.textString, 2, true);
+                        currentlySelectedElement.image = TicketGenerator.FixedSize(barcode, currentlySelectedElement.width, currentlySelectedElement.height, md.Color.White);
+                        currentlySelectedElement.rawimage = barcode;
                         currentlySelectedElement.imageFile = "BARCODE";
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            elementImagePreview.Source = (ImageSource)BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
+                            elementImagePreview.Source = BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
                         }));
                         break;
                     case "custom image":
@@ -95,7 +95,7 @@ namespace TicketPrinter
                         {
                             // This runs after the dialog closes, so the preview shows whatever
                             // rawimage holds at that point.
-                            elementImagePreview.Source = (ImageSource)BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
+                            elementImagePreview.Source = BitmapToImageSource((md.Bitmap)currentlySelectedElement.rawimage);
                         }));
                         break;
                 }
