@@ -218,7 +218,7 @@ namespace TicketPrinter
                     }
                 }
             }
-            catch (Exception ex)
+            catch
             {
             }
         }
@@ -589,7 +589,6 @@ namespace TicketPrinter
             PrintOptionsDialog printoptions = new PrintOptionsDialog(ticket);
             if (printoptions.ShowDialog() == true)
             {
-                printAction action = printoptions.action;
                 // The batch counters are reset before either action, because the page handler
                 // reads them across pages.
                 this.ticketsPrinted = 0;

@@ -330,13 +330,11 @@ namespace TicketPrinter
                 // The ticket is optimised at scale 1.0 once, before the page loop, numbered on from
                 // the last ticket printed, and every cell is drawn from this copy.
                 startBatch(sender, null);
-                printAction action = printDialog.action;
                 ticketsPrinted = 0;
                 ticketsPerPage = 0;
                 selectedprintlayout = printDialog.selectedPageLayout;
                 ticketsToPrint = printDialog.selectedPrintQuantity;
 
-                System.Windows.Controls.Image testimg = new System.Windows.Controls.Image();
                 int dpi = 400;
 
                 String tempLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SYSALIX_TicketMaker");
@@ -360,7 +358,6 @@ namespace TicketPrinter
                 // One ticket per row and column pair. For example, 3 rows by 2 columns gives 6 per
                 // page.
                 int ticketsperpage = p.Rows.Count * p.Columns.Count;
-                double bitmapScale = (double)settings.printWidth;
                 tempbmp.SetResolution(dpi, dpi);
                 using (Graphics gfx = Graphics.FromImage(tempbmp))
                 {
@@ -427,21 +424,13 @@ namespace TicketPrinter
                     }
                 }
 
-                System.Windows.Controls.Image itemimage = new System.Windows.Controls.Image();
-
-                itemimage.Source = BitmapToImageSource(tempbmp);
-
                 // The preview shows only this single page bitmap.
                 this.showPrintPreview(tempbmp);
-
-                System.Windows.Size size = new System.Windows.Size(p.PageWidth * 96.0, p.PageHeight * 96.0);
             }
         }
 
         void pd_PrintBatchPageTemp(object sender, System.Drawing.Printing.PrintPageEventArgs e)
         {
-            double hundredthsofAnInch = 39.37007874015748;
-
             //load the selected print layout, or default
             String tempLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SYSALIX_TicketMaker");
             // Unlike the preview, this falls back to "default.xml" when the layout from settings
@@ -452,8 +441,6 @@ namespace TicketPrinter
                 layoutname = settings.defaultPrintLayout;
             }
             PageLayout p = PageLayout.loadFromFile(System.IO.Path.Combine(tempLocation, "PageLayouts", layoutname));
-
-            double bitmapScale = (double)settings.printWidth;
 
             e.Graphics.CompositingQuality = CompositingQuality.HighQuality;
 

@@ -176,12 +176,12 @@ namespace TicketPrinter
                     if (settings.maintainPrintAspect)
                     {
                         // Determine the scale ratio to remaintain aspect
-                        decimal scale1 = (decimal)imageWidth / (decimal)ticketPreviewImage.Width;
-                        decimal scale2 = (decimal)imageHeight / (decimal)ticketPreviewImage.Height;
+                        decimal widthScale = (decimal)imageWidth / (decimal)ticketPreviewImage.Width;
+                        decimal heightScale = (decimal)imageHeight / (decimal)ticketPreviewImage.Height;
                         // The smaller ratio makes the whole image fit. For a 60 x 20 slot and a
                         // 300 x 150 image, the ratios are 0.2 and 0.133, so the image is drawn at
                         // 40 x 20.
-                        decimal scale = Math.Min(scale1, scale2);
+                        decimal scale = Math.Min(widthScale, heightScale);
 
                         imageWidth = (int)((decimal)ticketPreviewImage.Width * scale);
                         imageHeight = (int)((decimal)ticketPreviewImage.Height * scale);
@@ -439,9 +439,9 @@ namespace TicketPrinter
                                 {
                                     // A bad entry stops the list at that point, and the values
                                     // read before it are kept.
-                                    foreach (XmlNode child2 in child)
+                                    foreach (XmlNode offset in child)
                                     {
-                                        layout.Rows.Add((float)Convert.ToDouble(child2.InnerText));
+                                        layout.Rows.Add((float)Convert.ToDouble(offset.InnerText));
                                     }
                                 }
                                 catch { }
@@ -449,9 +449,9 @@ namespace TicketPrinter
                             case "columns":
                                 try
                                 {
-                                    foreach (XmlNode child2 in child)
+                                    foreach (XmlNode offset in child)
                                     {
-                                        layout.Columns.Add((float)Convert.ToDouble(child2.InnerText));
+                                        layout.Columns.Add((float)Convert.ToDouble(offset.InnerText));
                                     }
                                 }
                                 catch { }

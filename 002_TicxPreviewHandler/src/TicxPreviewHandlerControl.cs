@@ -36,7 +36,6 @@ namespace TicxPreviewHandler
             {
                 // Create a new image.
                 System.Drawing.Image createImage = new Bitmap(1024, 1024);
-                bool foundImage = false;
 
                 // If no entry matches, the blank bitmap created above is shown.
                 using (ZipArchive archive = ZipFile.Open(selectedFilePath, ZipArchiveMode.Read))
@@ -49,7 +48,6 @@ namespace TicxPreviewHandler
                         {
                             try
                             {
-                                foundImage = true;
                                 // The picture it replaces is released first.
                                 createImage.Dispose();
                                 // Copied so the picture is decoded now and outlives the archive's stream.
