@@ -440,25 +440,25 @@ namespace TicketPrinter
             float scaleX = (float)this.ticket.width / (float)this.overlayImage.ActualWidth;
             float scaleY = (float)this.ticket.height / (float)this.overlayImage.ActualHeight;
             float scale = Math.Max(scaleX, scaleY);
-            int count = 10;
+            int edgeBand = 10;
             if (e != null)
             {
-                if (x * scale > e.xpos && x * scale < e.xpos + count && (y * scale > e.ypos && y * scale < e.ypos + e.height))
+                if (x * scale > e.xpos && x * scale < e.xpos + edgeBand && (y * scale > e.ypos && y * scale < e.ypos + e.height))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeWE);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeLeft;
                 }
-                else if (x * scale > e.xpos + e.width - 10.0 && x * scale < e.xpos + e.width && (y * scale > e.ypos && y * scale < e.ypos + e.height))
+                else if (x * scale > e.xpos + e.width - edgeBand && x * scale < e.xpos + e.width && (y * scale > e.ypos && y * scale < e.ypos + e.height))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeWE);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeRight;
                 }
-                else if (x * scale > e.xpos && x * scale < e.xpos + e.width && (y * scale > e.ypos && y * scale < e.ypos + count))
+                else if (x * scale > e.xpos && x * scale < e.xpos + e.width && (y * scale > e.ypos && y * scale < e.ypos + edgeBand))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeNS);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeTop;
                 }
-                else if (x * scale > e.xpos && x * scale < e.xpos + e.width && (y * scale > e.ypos + e.height - count && y * scale < e.ypos + e.height))
+                else if (x * scale > e.xpos && x * scale < e.xpos + e.width && (y * scale > e.ypos + e.height - edgeBand && y * scale < e.ypos + e.height))
                 {
                     Mouse.SetCursor(System.Windows.Input.Cursors.SizeNS);
                     mouseMoveFunction = MainWindow.mouseMoveFunction.resizeBottom;
