@@ -662,11 +662,11 @@ namespace TicketPrinter
                 string text = ((string)((System.Windows.Controls.ComboBoxItem)imageHorizontalAlignmentComboBox.SelectedItem).Content).ToLower();
                 // Each branch returns early when the stored alignment already matches, so the
                 // redraw runs only on an actual change.
-                if (!(text == "left"))
+                if (text != "left")
                 {
-                    if (!(text == "center"))
+                    if (text != "center")
                     {
-                        if (!(text == "right"))
+                        if (text != "right")
                         {
                             return;
                         }
@@ -678,7 +678,7 @@ namespace TicketPrinter
                     }
                     else
                     {
-                        if (!(currentlySelectedElement.imageHorizontalAlignment.ToLower() != "center"))
+                        if (currentlySelectedElement.imageHorizontalAlignment.ToLower() == "center")
                         {
                             return;
                         }
@@ -688,7 +688,7 @@ namespace TicketPrinter
                 }
                 else
                 {
-                    if (!(currentlySelectedElement.imageHorizontalAlignment.ToLower() != "left"))
+                    if (currentlySelectedElement.imageHorizontalAlignment.ToLower() == "left")
                     {
                         return;
                     }
@@ -703,11 +703,11 @@ namespace TicketPrinter
             if (currentlySelectedElement != null)
             {
                 string text = ((string)((System.Windows.Controls.ComboBoxItem)imageVerticalAlignmentComboBox.SelectedItem).Content).ToLower();
-                if (!(text == "top"))
+                if (text != "top")
                 {
-                    if (!(text == "center"))
+                    if (text != "center")
                     {
-                        if (!(text == "bottom"))
+                        if (text != "bottom")
                         {
                             return;
                         }
@@ -751,13 +751,13 @@ namespace TicketPrinter
                 // Combo box labels are mapped to RotateFlipType values without flipping: "0",
                 // "90", "180" and "270". Any other label returns without a change.
                 string text = ((string)((System.Windows.Controls.ComboBoxItem)imageRotationComboBox.SelectedItem).Content).ToLower();
-                if (!(text == "0"))
+                if (text != "0")
                 {
-                    if (!(text == "90"))
+                    if (text != "90")
                     {
-                        if (!(text == "180"))
+                        if (text != "180")
                         {
-                            if (!(text == "270"))
+                            if (text != "270")
                             {
                                 return;
                             }
@@ -808,13 +808,13 @@ namespace TicketPrinter
                 // Text rotation uses the same label-to-RotateFlipType mapping as image rotation.
                 // Unknown labels are ignored.
                 string text = ((string)((System.Windows.Controls.ComboBoxItem)textRotationComboBox.SelectedItem).Content).ToLower();
-                if (!(text == "0"))
+                if (text != "0")
                 {
-                    if (!(text == "90"))
+                    if (text != "90")
                     {
-                        if (!(text == "180"))
+                        if (text != "180")
                         {
-                            if (!(text == "270"))
+                            if (text != "270")
                             {
                                 return;
                             }
@@ -864,11 +864,11 @@ namespace TicketPrinter
                 // stored alignment.
                 string text = ((string)((System.Windows.Controls.ComboBoxItem)textVerticalAlignmentComboBox.SelectedItem).Content).ToLower();
 
-                if (!(text == "top"))
+                if (text != "top")
                 {
-                    if (!(text == "center"))
+                    if (text != "center")
                     {
-                        if (!(text == "bottom"))
+                        if (text != "bottom")
                         {
                             return;
                         }
@@ -882,7 +882,7 @@ namespace TicketPrinter
                     }
                     else
                     {
-                        if (!(currentlySelectedElement.textVerticalAlignment.ToLower() != "center"))
+                        if (currentlySelectedElement.textVerticalAlignment.ToLower() == "center")
                         {
                             return;
                         }
@@ -892,7 +892,7 @@ namespace TicketPrinter
                 }
                 else
                 {
-                    if (!(currentlySelectedElement.textVerticalAlignment.ToLower() != "top"))
+                    if (currentlySelectedElement.textVerticalAlignment.ToLower() == "top")
                     {
                         return;
                     }

@@ -205,7 +205,7 @@ namespace TicketPrinter
                         ticketCount++;
                         // A null quantity fails both tests in this condition, so every slot is
                         // drawn.
-                        if (!(ticketCount <= quantity) && quantity != -1)
+                        if (ticketCount > quantity && quantity != -1)
                         {
                             continue;
                         }
