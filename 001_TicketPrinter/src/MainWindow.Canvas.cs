@@ -481,13 +481,13 @@ namespace TicketPrinter
         private TicketElement hitTest(double x, double y)
         {
             TicketElement hit = null;
-            List<TicketElement> first = System.Linq.Enumerable.ToList(ticket.elements.OrderBy(o => o.zorder));
-            first.Reverse();
+            List<TicketElement> topFirst = ticket.elements.OrderBy(o => o.zorder).ToList();
+            topFirst.Reverse();
             float scaleX = (float)this.ticket.width / (float)this.overlayImage.ActualWidth;
             float scaleY = (float)this.ticket.height / (float)this.overlayImage.ActualHeight;
             float scale = Math.Max(scaleX, scaleY);
             bool found = false;
-            foreach (TicketElement element in first)
+            foreach (TicketElement element in topFirst)
             {
                 if (this.activeLayers.Contains(element.zorder) && (x * scale > element.xpos && x * scale < element.xpos + element.width && (y * scale > element.ypos && y * scale < element.ypos + element.height)) && !found)
                 {
