@@ -592,7 +592,7 @@ namespace TicketPrinter
                 // The batch counters are reset before either action, because the page handler
                 // reads them across pages.
                 this.ticketsPrinted = 0;
-                this.ticketsPerPage = 0;
+                this.ticketsOnPage = 0;
                 this.selectedprintlayout = printoptions.selectedPageLayout;
                 this.ticketsToPrint = printoptions.selectedPrintQuantity;
                 settings.maintainPrintAspect = printoptions.maintainAspect;
@@ -607,7 +607,7 @@ namespace TicketPrinter
                 {
                     PrintDocument printDocument = new PrintDocument();
                     this.ticketsPrinted = 0;
-                    this.ticketsPerPage = 0;
+                    this.ticketsOnPage = 0;
                     this.selectedprintlayout = printoptions.selectedPageLayout;
                     this.ticketsToPrint = printoptions.selectedPrintQuantity;
                     // For the preview, margins are zero and the origin is not at the margins, so

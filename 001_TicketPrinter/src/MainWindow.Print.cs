@@ -44,7 +44,7 @@ namespace TicketPrinter
         private string selectedprintlayout;
         private int ticketsToPrint;
         private int ticketsPrinted;
-        private int ticketsPerPage;
+        private int ticketsOnPage;
         private TicketLayout optimizedticket;
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace TicketPrinter
         private void startBatch(object sender, PrintEventArgs e)
         {
             ticketsPrinted = 0;
-            ticketsPerPage = 0;
+            ticketsOnPage = 0;
             foreach (TicketElement element in ticket.elements)
             {
                 TicketGenerator.bindTicketNumber(element, settings.lastTicketNumber);
@@ -162,13 +162,13 @@ namespace TicketPrinter
                             e.Graphics.DrawImage(t, p.LeftMargin * 100f + c * 100f, p.TopMargin * 100f + r * 100f, (float)width, (float)height);
                         }
                         ticketsPrinted++;
-                        if (ticketsPerPage + 1 < ticketsperpage)
+                        if (ticketsOnPage + 1 < ticketsperpage)
                         {
-                            ticketsPerPage++;
+                            ticketsOnPage++;
                         }
                         else
                         {
-                            ticketsPerPage = 0;
+                            ticketsOnPage = 0;
                         }
                     }
                 }

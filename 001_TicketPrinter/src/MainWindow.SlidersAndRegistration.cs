@@ -331,7 +331,7 @@ namespace TicketPrinter
                 // the last ticket printed, and every cell is drawn from this copy.
                 startBatch(sender, null);
                 ticketsPrinted = 0;
-                ticketsPerPage = 0;
+                ticketsOnPage = 0;
                 selectedprintlayout = printDialog.selectedPageLayout;
                 ticketsToPrint = printDialog.selectedPrintQuantity;
 
@@ -411,13 +411,13 @@ namespace TicketPrinter
                                 // Counts tickets on the current page and wraps back to 0 once a
                                 // page is full. For example, with 6 per page it runs 0 to 5, then
                                 // 0 again.
-                                if (ticketsPerPage + 1 < ticketsperpage)
+                                if (ticketsOnPage + 1 < ticketsperpage)
                                 {
-                                    ticketsPerPage++;
+                                    ticketsOnPage++;
                                 }
                                 else
                                 {
-                                    ticketsPerPage = 0;
+                                    ticketsOnPage = 0;
                                 }
                             }
                         }
