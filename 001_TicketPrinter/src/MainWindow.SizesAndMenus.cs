@@ -475,13 +475,15 @@ namespace TicketPrinter
                         allfields.Add(row);
                     }
                     List<customBindingField> availableBindings = new List<customBindingField>();
+                    // Columns past the shortest header row have no binding and are left out.
+                    int headerColumns = allfields.Count > 2 ? Math.Min(allfields[0].Count, Math.Min(allfields[1].Count, allfields[2].Count)) : 0;
                     // Fewer than three rows means the header rows are incomplete, so no bindings
                     // are described. Fewer than two columns means no binding columns.
                     if (allfields.Count > 2)
                     {
                         if (allfields[0].Count > 1)
                         {
-                            for (int f = 1; f < allfields[0].Count && f < allfields[1].Count && f < allfields[2].Count; f++)
+                            for (int f = 1; f < headerColumns; f++)
                             {
                                 customBindingField newCustom = new customBindingField();
                                 newCustom.binding = allfields[0][f];
@@ -529,7 +531,7 @@ namespace TicketPrinter
                                 customBinding cb = new customBinding();
                                 cb.description = allfields[i][0];
                                 cb.fields = new List<customBindingField>();
-                                for (int a = 1; a < allfields[i].Count && a < allfields[0].Count && a < allfields[1].Count && a < allfields[2].Count; a++)
+                                for (int a = 1; a < allfields[i].Count && a < headerColumns; a++)
                                 {
                                     customBindingField cbf = new customBindingField();
                                     cbf.binding = allfields[0][a];
